@@ -1,0 +1,283 @@
+using System;
+using EvtaNix.bl;
+using EvtaNix.bl.contracts;
+using Android.Widget;
+using Android.Content;
+using Android.Support.V4.Graphics.Drawable;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using System.Threading.Tasks;
+using System.IO;
+using EvtaNix.Utils;
+using Plugin.Media.Abstractions;
+
+namespace EvtaNix.Zensarel.Concorso.Droid
+{
+	/// <summary>
+	/// Profile picture editor. It crops or scales the picture, holds the result in imgBytes for
+	/// upload, and saves a 256×256 PNG copy on the device.
+	/// </summary>
+	public class TEditImage:IEditImage
+	{
+		private ImageView imgProfile;
+		PageControllerBase context;
+
+		public byte[] imgBytes { get; set; }
+		public string tempFilePath { get; set; }
+
+		CropImageDialog cropDialog;
+
+		public TEditImage(ImageView imgProfile, PageControllerBase context)
+		{
+			this.imgProfile = imgProfile;
+			this.context = context;
+		}
+
+		public void SetImgProfileToView(Stream fs)
+		{
+			if (imgProfile == null)
+				return;
+			
+			if(fs == null)
+			{
+				imgProfile.SetImageResource(Resource.Drawable.icon_profile);
+				imgProfile.Invalidate();
+				return;
+			}
+
+			using (var bitmap1 = BitmapFactory.DecodeStream(fs))
+			{
+				var roundedDrawable = RoundedBitmapDrawableFactory.Create(context.Resources, bitmap1);
+				roundedDrawable.Circular = true;
+				imgProfile.SetImageDrawable(roundedDrawable);
+				imgProfile.Invalidate();
+			}
+		}
+
+		public void Crop()
+		{
+
+
+			// A crop dialog that already exists is reused by its tag, for example after a
+			// rotation, and no new OnCrop handler is attached to it.
+			cropDialog = context.FragmentManager.FindFragmentByTag("CropImageDialog") as CropImageDialog;
+
+			if (cropDialog == null)
+			{
+				cropDialog = CropImageDialog.NewInstance(tempFilePath);
+				cropDialog.OnCrop += Dialog_OnCrop;
+			}
+			cropDialog.Show(context.FragmentManager, "CropImageDialog");		
+		}
+
+		void Dialog_OnCrop(object sender, CropImageDialog.CropImageDialogEventArgs e)
+		{
+			
+			// The handler is removed first, so one crop triggers only one upload.
+			cropDialog.OnCrop -= Dialog_OnCrop;
+
+			if (e.bitmap == null)
+				return;
+			
+			using (Bitmap bp1 = Bitmap.CreateScaledBitmap(e.bitmap, 512, 512, true))
+			{
+				using (var ms = new System.IO.MemoryStream())
+				{
+					bp1.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+					// GetBuffer returns the whole internal buffer, which can be longer than the
+					// JPEG data that was written.
+					imgBytes = ms.GetBuffer();
+				}
+                context.SendData<WSEditImage>();
+			}
+		}
+
+        public byte[] GetBytesForServer()
+        {
+            byte[] returnImageBytes = null;
+			using (var bitmap = BitmapFactory.DecodeByteArray(imgBytes, 0, imgBytes.Length))
+			{
+				using (Bitmap bp1 = Bitmap.CreateScaledBitmap(bitmap, 512, 512, true))
+				{
+					using (var ms = new System.IO.MemoryStream())
+					{
+						bp1.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+						returnImageBytes = ms.GetBuffer();
+					}
+				}
+			}
+            return returnImageBytes;
+        }
+
+        public async Task<bool> SaveImageToDevice()
+        {
+            if (imgBytes == null)
+            {
+                return false;
+            }
+
+            bool res = true;
+			RoundedBitmapDrawable roundDrawable = null;
+
+			// res is returned after the await, so the UI update in ContinueWith may run after the
+			// caller already has the result.
+			await Task.Factory.StartNew(() =>
+			{
+				try
+				{
+					using (var bitmap = BitmapFactory.DecodeByteArray(imgBytes, 0, imgBytes.Length))
+					{
+						using (Bitmap bp1 = Bitmap.CreateScaledBitmap(bitmap, 256, 256, true))
+						{
+							// imgBytes is replaced by the 256×256 version, so a later upload sends
+							// the smaller picture.
+							imgBytes = DroidUtils.GetBytesFromBitmap(bp1);
+
+							if (!string.IsNullOrEmpty(tempFilePath) && File.Exists(tempFilePath))
+								File.Delete(tempFilePath);
+
+							// The same file name is used every time, so each save overwrites the
+							// previous profile picture.
+							string fileImgName = "imgProfile_default.png";
+
+							string fileStorage = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
+							Java.IO.File fileForImages = new Java.IO.File(fileStorage);
+
+							if (!fileForImages.Exists())
+							{
+								fileForImages.Mkdirs();
+							}
+
+							String filePath = Path.Combine(fileForImages.AbsolutePath, fileImgName);
+
+							using (var os = System.IO.File.Create(filePath))
+							{
+								try
+								{
+									bp1.Compress(Bitmap.CompressFormat.Png, 100, os);
+									os.Flush();
+									os.Close();
+								}
+								catch (Exception ex)
+								{
+									Xamarin.Insights.Report(ex);
+									res = false;
+								}
+							}
+
+							if (imgProfile != null)
+							{
+								roundDrawable = RoundedBitmapDrawableFactory.Create(context.Resources, (Bitmap)bp1);
+								roundDrawable.Circular = true;
+							}
+
+						}
+					}
+				}
+				catch
+				{
+					res = false;
+				}
+
+			}).ContinueWith(t =>
+			{
+				if (res && imgProfile != null && roundDrawable != null)
+				{
+					imgProfile.SetImageDrawable(roundDrawable);
+					imgProfile.Invalidate();
+				}
+			}, TaskScheduler.FromCurrentSynchronizationContext());
+			return res;
+		}
+
+		public void PluginError()
+		{
+			context.ShowAlert(context.GetString(Resource.String.errore_generico), string.Empty);
+		}
+			
+		public void ByteResponseSuccess(byte[] byteArray)
+		{
+			if(byteArray != null)
+			{
+				int originalWidth = 0, originalHeight = 0;
+				int width = 0, height = 0;
+				int offsetX = 0, offsetY = 0;
+
+				try
+				{
+					using (BitmapFactory.Options options = new BitmapFactory.Options())
+					{
+						options.InJustDecodeBounds = true;
+						BitmapFactory.DecodeByteArray(byteArray, 0, byteArray.Length, options);
+						// A value of -1 means the bounds could not be read, and 512 is used
+						// instead.
+						originalWidth = options.OutWidth != -1 ? options.OutWidth : 512;
+						originalHeight = options.OutHeight != -1 ? options.OutHeight : 512;
+					}
+				}
+				catch(Exception ex)
+				{
+					Xamarin.Insights.Report(ex);
+					context.ShowAlert(context.GetString(Resource.String.erroreCrop), string.Empty);
+					return;
+				}
+
+				// The shorter side is scaled to 512 and the longer side is centred. Example:
+				// 1024×768 becomes 682×512 with offsetX 85.
+				if (originalWidth >= originalHeight)
+				{
+					height = 512;
+					// Integer division happens before Convert. A zero height leads to a
+					// divide-by-zero exception here, outside the try blocks.
+					width = Convert.ToInt32(originalWidth * 512 / originalHeight);
+					offsetX = Convert.ToInt32((width - 512) / 2f);
+					offsetY = 0;
+				}
+				else
+				{
+					width = 512;
+					height = Convert.ToInt32(originalHeight * 512 / originalWidth);
+					offsetX = 0;
+					offsetY = Convert.ToInt32((height - 512) / 2f);
+				}
+
+				try
+				{
+					using (var bitmap = BitmapFactory.DecodeByteArray(byteArray, 0, byteArray.Length))
+					{
+						using (var bmRes = Bitmap.CreateScaledBitmap(bitmap, width, height, true))
+						{
+							using (var bmRed = Bitmap.CreateBitmap(bmRes, offsetX, offsetY, 512, 512))
+							{
+								using (var ms = new System.IO.MemoryStream())
+								{
+									bmRed.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+									imgBytes = ms.GetBuffer();
+								}
+							}
+						}
+					}
+				}
+				catch(Exception ex)
+				{
+					Xamarin.Insights.Report(ex);
+					context.ShowAlert(context.GetString(Resource.String.erroreCrop), string.Empty);
+					return;
+				}
+
+                context.SendData<WSEditImage>();
+			}
+		}
+
+        public void DisposeEx()
+        {
+            imgBytes = null;
+			imgProfile = null;
+			context = null;
+			cropDialog = null;
+        }
+
+
+
+	}
+}
