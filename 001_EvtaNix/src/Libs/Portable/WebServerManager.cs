@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using EvtaNix.Libs.Shared;
 using Xamarin;
 using System.Dynamic;
-using BLibrary.Models;
 
 
 namespace EvtaNix.Libs.Portable
@@ -100,11 +99,11 @@ namespace EvtaNix.Libs.Portable
         public static void RequestAsync<T>(
             string url,
             KeyValuePair<string, string>[] queryStrings = null,
-            WebHeaderCollection headers = null,
+            WebHeaderCollection header = null,
             IWSResponseCallback responseCallback = null,
             bool isArray = false,
-            int Timeout = 30000,
-            bool asString = false)
+            int timeout = 30000,
+            bool stringResponse = false, bool saveRequest = false)
             where T : IWSInfoEntity, new()
         {
             T response;
@@ -114,7 +113,7 @@ namespace EvtaNix.Libs.Portable
                 qs = "?" + GetQueryString(queryStrings);
 
 
-            CreateWebClient(Timeout);
+            CreateWebClient(timeout);
             webClient.DownloadStringCompleted += (sender, e) =>
             {
                 // Read before DisposeWebClient, which sets webClient to null and would lose the
@@ -148,7 +147,7 @@ namespace EvtaNix.Libs.Portable
                     result = "{\"data\":" + result + "}";
                 }
 
-                if (!asString)
+                if (!stringResponse)
                 {
                     WSResponseEntity<T> tmpResponse = null;
 
@@ -191,7 +190,7 @@ namespace EvtaNix.Libs.Portable
                 }
                 else
                 {
-                    // With asString the raw text, including any array wrapping, is passed on
+                    // With stringResponse the raw text, including any array wrapping, is passed on
                     // without deserializing.
                     if (responseCallback != null)
                         responseCallback.WSStringResponseCallback<T>(result);
@@ -211,8 +210,8 @@ namespace EvtaNix.Libs.Portable
 
             // The caller's collection replaces the client's headers, and the two headers below
             // then overwrite any matching keys in it.
-            if (headers != null)
-                webClient.Headers = headers;
+            if (header != null)
+                webClient.Headers = header;
 
             webClient.Headers[HttpRequestHeader.ContentType] = "application/json";
             webClient.Headers["X-Requested-With"] = "XMLHttpRequest";
@@ -343,14 +342,14 @@ namespace EvtaNix.Libs.Portable
         public static void RequestPostAsync<T>(
             string url,
             string json,
-            WebHeaderCollection headers = null,
+            WebHeaderCollection header = null,
             IWSResponseCallback responseCallback = null,
-            string metodo = "POST",
-            int Timeout = 30000)
+            string requestMethod = "POST",
+            int timeout = 30000)
             where T : IWSInfoEntity, new()
         {
             T response;
-            CreateWebClient(Timeout);
+            CreateWebClient(timeout);
             // Same flow as RequestAsync, except that an empty reply body counts as success.
             webClient.UploadStringCompleted += (sender, e) =>
             {
@@ -427,8 +426,8 @@ namespace EvtaNix.Libs.Portable
             webClient.Encoding = Encoding.UTF8;
             ServicePointManager.Expect100Continue = false;
 
-            if (headers != null)
-                webClient.Headers = headers;
+            if (header != null)
+                webClient.Headers = header;
 
             // Setting headers can throw on a caller-supplied collection; that error is ignored and
             // the request is still sent.
@@ -441,8 +440,8 @@ namespace EvtaNix.Libs.Portable
 
             try
             {
-                // metodo allows verbs other than POST, such as PUT, with the same JSON body.
-                webClient.UploadStringAsync(_url, metodo, json);
+                // requestMethod allows verbs other than POST, such as PUT, with the same JSON body.
+                webClient.UploadStringAsync(_url, requestMethod, json);
             }
             catch (Exception err)
             {
@@ -670,11 +669,11 @@ namespace EvtaNix.Libs.Portable
             string url,
             WebHeaderCollection headers,
             IWSResponseCallback responseCallback,
-            int Timeout = 60000)
+            int timeout = 60000)
             where T : IWSInfoEntity, new()
         {
             T response;
-            CreateWebClient(Timeout);
+            CreateWebClient(timeout);
             // Binary download; the 401 handling matches UploadByteArray.
             webClient.DownloadDataCompleted += (sender, e) =>
             {

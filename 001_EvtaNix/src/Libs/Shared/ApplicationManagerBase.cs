@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using EvtaNix.Libs.Portable;
-using EvtaNix.Libs.Android;
 using EvtaNix.bl;
 using EvtaNix.bl.contracts;
 using EvtaNix.Utils;
@@ -192,7 +191,7 @@ namespace EvtaNix.Libs.Shared
 
 		public static string Host{
 			get{
-				return DefaultHost;
+				return String.IsNullOrEmpty (GetPref (KEY_HOST)) ? DefaultHost : GetPref (KEY_HOST);
 			}
 		}
 
@@ -460,7 +459,7 @@ namespace EvtaNix.Libs.Shared
 		/// </summary>
 		public static string GetImgProfileFullPath()
 		{
-			var baseDir = System.Environment.GetFolderPath (Environment.SpecialFolder.Personal);
+			var baseDir = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
 			return Path.Combine (baseDir, imgProfileName);
 		}
 
@@ -837,6 +836,7 @@ namespace EvtaNix.Libs.Shared
 			}
 			WebServerManager.LoadBytesFromUrl<WSDownloadImage> (
 				url: url,
+				headers: null,
 				responseCallback: Instance,
 				timeout: 60000 
 			);

@@ -8,7 +8,7 @@ using EvtaNix.bl.contracts;
 using Xamarin;
 using EvtaNix.bl;
 using Android.Content;
-using Concorso.Android;
+using Resource = EvtaNix.Zensarel.Concorso.Droid.Resource;
 
 namespace EvtaNix.Libs.Shared {
     /// <summary>
@@ -57,6 +57,46 @@ namespace EvtaNix.Libs.Shared {
                     }
                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }
+        }
+
+        /// <summary>
+        /// Picks a photo from the gallery and crops it; nothing happens when the user cancels.
+        /// </summary>
+        public async Task PickImage() {
+            try {
+                CropFile(await Plugin.Media.CrossMedia.Current.PickPhotoAsync());
+            } catch (Exception err) {
+                Insights.Report(err);
+                editImage.PluginError();
+            }
+        }
+
+        /// <summary>
+        /// Takes a photo with the camera and crops it; nothing happens when the user cancels.
+        /// </summary>
+        public async Task TakePhoto() {
+            try {
+                if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported) {
+                    editImage.PluginError();
+                    return;
+                }
+                CropFile(await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions { Directory = "Concorso", Name = "imgProfile_camera.jpg" }));
+            } catch (Exception err) {
+                Insights.Report(err);
+                editImage.PluginError();
+            }
+        }
+
+        /// <summary>
+        /// The plugin's file (a copy in the app's storage) becomes tempFilePath, deleted once the
+        /// cropped picture is saved.
+        /// </summary>
+        private void CropFile(Plugin.Media.Abstractions.MediaFile file) {
+            if (file == null)
+                return;
+            editImage.tempFilePath = file.Path;
+            file.Dispose();
+            editImage.Crop();
         }
 
         private void DeleteImage() {

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using EvtaNix.bl.contracts;
+using EvtaNix.bl;
 using EvtaNix.Utils;
 
 namespace EvtaNix.Libs.Shared

@@ -11,7 +11,6 @@ using UK.CO.Chrisjenx.Calligraphy;
 using Android.Preferences;
 using EvtaNix.Libs.Shared;
 using Xamarin;
-using EvtaNix.android.adapters;
 using EvtaNix.bl;
 
 namespace EvtaNix.Zensarel.Concorso.Droid

@@ -124,7 +124,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			if(OnChoise != null)
 			{
-				OnChoise(this, new EvtaNix.bl.contracts.EditImageDialogEventArgs { choise = EvtaNix.bl.contracts.EditImageChoise.Scatta });
+				OnChoise(this, new EvtaNix.bl.contracts.EditImageDialogEventArgs { choise = EvtaNix.bl.contracts.EditImageChoise.Camera });
 			}
 
 			// Each button reports its choice before the dialog closes.
@@ -135,7 +135,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			if (OnChoise != null)
 			{
-				OnChoise(this, new EvtaNix.bl.contracts.EditImageDialogEventArgs { choise = EvtaNix.bl.contracts.EditImageChoise.Cerca });
+				OnChoise(this, new EvtaNix.bl.contracts.EditImageDialogEventArgs { choise = EvtaNix.bl.contracts.EditImageChoise.Library });
 			}
 
 			Dismiss();
@@ -145,7 +145,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			if (OnChoise != null)
 			{
-				OnChoise(this, new EvtaNix.bl.contracts.EditImageDialogEventArgs { choise = EvtaNix.bl.contracts.EditImageChoise.Elimina });
+				OnChoise(this, new EvtaNix.bl.contracts.EditImageDialogEventArgs { choise = EvtaNix.bl.contracts.EditImageChoise.DeleteProfilePicture });
 			}
 
 			Dismiss();

@@ -25,7 +25,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             activity.RunOnUiThread(() =>
                  {
                      var b = new AlertDialog.Builder(activity);
-                     b.SetTitle(Resource.String.AppName);
+                     b.SetTitle(Resource.String.app_name);
                      b.SetMessage(message);
                      b.SetPositiveButton("OK", (s, e) =>
                      {

@@ -5,11 +5,9 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Content;
 using EvtaNix.Libs.Shared;
-using Concorso.Droid;
 using System;
 using EvtaNix.bl;
 using System.Globalization;
-using Concorso;
 
 namespace EvtaNix.Zensarel.Concorso.Droid
 {

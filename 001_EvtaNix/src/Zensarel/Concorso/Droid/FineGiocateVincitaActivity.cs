@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using EvtaNix.Libs.Shared;
-using EvtaNix.Libs.Shared.DomainModel;
 
 namespace EvtaNix.Zensarel.Concorso.Droid
 {

@@ -396,7 +396,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             // Confirming needs a receipt, its plays and an index inside the play list; otherwise
             // an error alert is shown and dismissing it goes home.
-            if (this.ConcorsoApp.concorsoManager.curScontrino == null || this.ConcorsoApp.concorsoManager.curScontrino.giocate == null ||
+            if (ConcorsoApp.concorsoManager.curScontrino == null || ConcorsoApp.concorsoManager.curScontrino.giocate == null ||
                 (this.gaming==null || this.gaming.curIdx >= ConcorsoApp.concorsoManager.curScontrino.giocate.Count))
             {
                 HideLoader();
@@ -406,8 +406,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             if (typeof(T) == typeof(WSConfermaGrattata))
             {
-                int id = this.ConcorsoApp.concorsoManager.curScontrino.id;
-                int idGiocata = this.ConcorsoApp.concorsoManager.curScontrino.giocate[this.gaming.curIdx].id;
+                int id = ConcorsoApp.concorsoManager.curScontrino.id;
+                int idGiocata = ConcorsoApp.concorsoManager.curScontrino.giocate[this.gaming.curIdx].id;
                 ApplicationManagerBase.ConfermaGrattataRequest(id, idGiocata, this);
             }
         }
@@ -469,14 +469,14 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         public void SetGamingTitle(int curIdx)
         {
-            if (this.ConcorsoApp.concorsoManager.curScontrino == null)
+            if (ConcorsoApp.concorsoManager.curScontrino == null)
                 return;
 
             // With 5 total plays and curIdx 4 the title reads "Gioca! 1 di 5"; curIdx 0 gives "5
             // di 5".
             this.Title = "Gioca! " +
-                (this.ConcorsoApp.concorsoManager.curScontrino.giocateTotali - curIdx) +
-                " di " + this.ConcorsoApp.concorsoManager.curScontrino.giocateTotali;
+                (ConcorsoApp.concorsoManager.curScontrino.giocateTotali - curIdx) +
+                " di " + ConcorsoApp.concorsoManager.curScontrino.giocateTotali;
 
             UpdateToolbarTitle();
         }

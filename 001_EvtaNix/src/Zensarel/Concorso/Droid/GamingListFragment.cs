@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Android.Widget;
 using Xamarin;
 using EvtaNix.Libs.Shared;
-using EvtaNix.Libs.Shared.DomainModel;
 
 namespace EvtaNix.Zensarel.Concorso.Droid
 {

@@ -422,13 +422,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
                         var imgProfile = "imgProfile_default.png";
                         var folderPath = System.Environment.GetFolderPath(
-                            System.Environment.SpecialFolder.ApplicationData);
+                            System.Environment.SpecialFolder.Personal);
                         var folder = new Java.IO.File(folderPath);
                         if (!folder.Exists())
                         {
                             folder.Mkdirs();
                         }
-                        var fileName = System.IO.Path.Combine(folder.AbsolutePath, imgProfile);
+                        var fileName = ApplicationManager.GetImgProfileFullPath();
                         // The file name is fixed, so each new picture overwrites the previous one.
                         using (var fs = File.Create(fileName))
                         {

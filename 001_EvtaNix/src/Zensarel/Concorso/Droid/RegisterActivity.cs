@@ -14,9 +14,7 @@ using Xamarin.Facebook;
 using Xamarin.Facebook.Login;
 using Android.Views;
 using Android.Runtime;
-using Concorso.Droid;
 
-using Concorso;
 
 namespace EvtaNix.Zensarel.Concorso.Droid
 {

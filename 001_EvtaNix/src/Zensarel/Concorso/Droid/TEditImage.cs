@@ -140,7 +140,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 							// previous profile picture.
 							string fileImgName = "imgProfile_default.png";
 
-							string fileStorage = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
+							string fileStorage = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 							Java.IO.File fileForImages = new Java.IO.File(fileStorage);
 
 							if (!fileForImages.Exists())
@@ -148,7 +148,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 								fileForImages.Mkdirs();
 							}
 
-							String filePath = Path.Combine(fileForImages.AbsolutePath, fileImgName);
+							String filePath = ApplicationManager.GetImgProfileFullPath();
 
 							using (var os = System.IO.File.Create(filePath))
 							{

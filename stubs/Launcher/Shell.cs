@@ -1,0 +1,272 @@
+// The host's part (DESIGN 4.9): runs the app on the stand-in Android, prints what a person would see and plays typed taps.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+
+namespace Launcher
+{
+	public class Shell
+	{
+		readonly TextWriter output;
+		readonly object gate = new object();
+		readonly Dictionary<string, string> preferences = new Dictionary<string, string>();
+		readonly string dataDirectory;
+		StringBuilder capture;
+
+		public Shell(string[] args, TextWriter output)
+		{
+			this.output = output;
+			dataDirectory = Path.Combine(Path.GetTempPath(), "evtanix-data");
+			for (int i = 0; i + 1 < args.Length; i += 2)
+				switch (args[i])
+				{
+					case "--data": dataDirectory = Path.GetFullPath(args[i + 1]); break;
+					case "--pref":
+						var kv = args[i + 1].Split('=', 2);
+						preferences[kv[0]] = kv.Length > 1 ? kv[1] : "";
+						break;
+					case "--size":
+						var wh = args[i + 1].Split('x');
+						HostEnvironment.DisplayWidth = int.Parse(wh[0]);
+						HostEnvironment.DisplayHeight = int.Parse(wh[1]);
+						break;
+					default: throw new ArgumentException("unknown option " + args[i]);
+				}
+		}
+
+		/// <summary>Starts the app (Application.OnCreate, then the launcher activity) and waits until the UI thread is idle.</summary>
+		public void Start()
+		{
+			HostEnvironment.DataDirectory = dataDirectory;
+			Directory.CreateDirectory(dataDirectory);
+			HostEnvironment.Log = Print;
+			HostEnvironment.AppAssembly = Assembly.Load("EvtaNix");
+			AndroidHost.Start(preferences);
+			AndroidHost.WaitIdle();
+		}
+
+		/// <summary>Runs one command on the UI thread, waits until the UI thread is idle and returns what it printed.</summary>
+		public string Run(string command)
+		{
+			lock (gate)
+				capture = new StringBuilder();
+			try
+			{
+				Execute(command.Trim());
+			}
+			catch (TargetInvocationException e) when (!(e.InnerException is CommandException))
+			{
+				Print("uncaught: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
+				Console.Error.WriteLine(e.InnerException);
+			}
+			catch (Exception e)
+			{
+				Print("error: " + (e.InnerException ?? e).Message);
+			}
+			lock (gate)
+			{
+				var s = capture.ToString();
+				capture = null;
+				return s;
+			}
+		}
+
+		void Print(string line)
+		{
+			lock (gate)
+			{
+				output.WriteLine(line);
+				output.Flush();
+				capture?.AppendLine(line);
+			}
+		}
+
+		void Ui(Action action)
+		{
+			AndroidHost.Run(action);
+			AndroidHost.WaitIdle();
+		}
+
+		void Execute(string command)
+		{
+			var parts = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			string Rest(int from) => string.Join(" ", parts.Skip(from));
+			switch (parts[0])
+			{
+				case "screen": Print(Screen()); break;
+				case "tap": Ui(() => Find<View>(parts[1]).PerformClick()); break;
+				case "type": Ui(() => { var t = Find<TextView>(parts[1]); t.RequestFocus(); t.Text = Rest(2); }); break;
+				case "ime": Ui(() => Find<TextView>(parts[1]).OnEditorAction(ImeAction.Done)); break;
+				case "touch": Touch(parts[1], new[] { (MotionEventActions.Down, 1f, 1f), (MotionEventActions.Up, 1f, 1f) }); break;
+				case "check": Ui(() => Find<CompoundButton>(parts[1]).Toggle()); break;
+				case "select": Ui(() => Find<AdapterView>(parts[1]).SetSelection(int.Parse(parts[2]))); break;
+				case "item": Ui(() => Item(Find<AdapterView>(parts[1]), int.Parse(parts[2]))); break;
+				case "drag": Drag(parts[1], parts.Skip(2).Select(float.Parse).ToArray()); break;
+				case "alert": Ui(() => { if (!AndroidHost.PressDialogButton(Enum.Parse<DialogButtonType>(parts[1], true))) throw new CommandException("no " + parts[1] + " button"); }); break;
+				case "back": Ui(AndroidHost.Back); break;
+				case "up": Ui(() => AndroidHost.Up()); break;
+				case "recreate": Ui(() => AndroidHost.CurrentActivity.Recreate()); break;
+				case "network": HostEnvironment.NetworkAvailable = parts[1] == "on"; break;
+				case "facebook": Xamarin.Facebook.FacebookHost.SetAccount(parts[1], parts[2], parts[3], parts.Length > 4 ? parts[4] : null); break;
+				case "gallery": Plugin.Media.CrossMedia.GalleryPath = parts.Length > 1 ? Path.GetFullPath(Rest(1)) : null; break;
+				case "wait": Thread.Sleep(int.Parse(parts[1])); AndroidHost.WaitIdle(); break;
+				case "until": Until(parts); break;
+				default: throw new CommandException("unknown command " + parts[0]);
+			}
+		}
+
+		void Until(string[] parts)
+		{
+			bool timed = parts.Length > 2 && double.TryParse(parts[parts.Length - 1], out _);
+			var text = string.Join(" ", parts.Skip(1).Take(parts.Length - (timed ? 2 : 1)));
+			var end = DateTime.UtcNow.AddSeconds(timed ? double.Parse(parts[parts.Length - 1]) : 10);
+			while (!Screen().Contains(text))
+			{
+				if (DateTime.UtcNow > end)
+					throw new CommandException("\"" + text + "\" not shown");
+				Thread.Sleep(50);
+				AndroidHost.WaitIdle();
+			}
+			Print("shown: " + text);
+		}
+
+		void Item(AdapterView list, int position)
+		{
+			long id = list is ListView l && l.Adapter != null ? l.Adapter.GetItemId(position) : position;
+			list.PerformItemClick(list.GetChildAt(position), position, id);
+		}
+
+		void Touch(string id, (MotionEventActions Action, float X, float Y)[] events)
+		{
+			View view = null;
+			long down = SystemClock.UptimeMillis();
+			foreach (var e in events)
+				Ui(() =>
+				{
+					view ??= Find<View>(id);
+					view.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), e.Action, e.X, e.Y, 0));
+				});
+		}
+
+		void Drag(string id, float[] p)
+		{
+			const int moves = 10;
+			var events = new List<(MotionEventActions, float, float)> { (MotionEventActions.Down, p[0], p[1]) };
+			for (int i = 1; i <= moves; i++)
+				events.Add((MotionEventActions.Move, p[0] + (p[2] - p[0]) * i / moves, p[1] + (p[3] - p[1]) * i / moves));
+			events.Add((MotionEventActions.Up, p[2], p[3]));
+			Touch(id, events.ToArray());
+		}
+
+		/// <summary>The visible view with the id name (Resource.Id), in the top dialog first, then in the activity.</summary>
+		static T Find<T>(string name) where T : View
+		{
+			int id = HostEnvironment.ResourceId("Id", name);
+			if (id == 0)
+				throw new CommandException("no id " + name);
+			var roots = new[] { AndroidHost.TopDialog == null ? null : AndroidHost.DialogContent(AndroidHost.TopDialog), AndroidHost.CurrentActivity == null ? null : AndroidHost.ContentView(AndroidHost.CurrentActivity) };
+			var found = roots.Where(r => r != null).SelectMany(r => Visible(r, 0)).Select(v => v.View).FirstOrDefault(v => v.Id == id);
+			if (AndroidHost.TopDialog != null && found != null && !IsIn(found, AndroidHost.DialogContent(AndroidHost.TopDialog)))
+				throw new CommandException("a dialog is open");
+			return found as T ?? throw new CommandException("no visible " + typeof(T).Name + " " + name);
+		}
+
+		static bool IsIn(View v, View root)
+		{
+			for (var p = v; p != null; p = p.Parent as View)
+				if (p == root)
+					return true;
+			return false;
+		}
+
+		static IEnumerable<(View View, int Depth)> Visible(View v, int depth)
+		{
+			if (v.Visibility != ViewStates.Visible)
+				yield break;
+			yield return (v, depth);
+			if (v is ViewGroup g)
+				for (int i = 0; i < g.ChildCount; i++)
+					foreach (var c in Visible(g.GetChildAt(i), depth + 1))
+						yield return c;
+		}
+
+		static string Describe(View v)
+		{
+			var s = new StringBuilder(v.GetType().Name);
+			var name = v.Id > 0 ? HostEnvironment.ResourceName(v.Id)?.Name : null;
+			s.Append(' ').Append(name ?? "-");
+			if (v is TextView t && !string.IsNullOrEmpty(t.Text))
+				s.Append(" \"").Append(t.Text.Replace("\n", "\\n")).Append('"');
+			if (v is CompoundButton c)
+				s.Append(c.Checked ? " checked" : " unchecked");
+			if (v is ListView l)
+				s.Append(" rows=").Append(l.ChildCount);
+			if (v is Spinner sp)
+				s.Append(" selected=").Append(sp.SelectedItemPosition);
+			if (v is ImageView i && i.Drawable != null)
+				s.Append(" image");
+			if (v.GetX() != 0)
+				s.Append(" x=").Append(v.GetX());
+			if (!v.Enabled)
+				s.Append(" disabled");
+			return s.ToString();
+		}
+
+		static void Dump(StringBuilder s, View root, string indent)
+		{
+			foreach (var (v, depth) in Visible(root, 0))
+				if (v.Id > 0 || (v is TextView t && !string.IsNullOrEmpty(t.Text)) || v is ImageView)
+					s.Append(indent).Append(new string(' ', depth)).AppendLine(Describe(v));
+		}
+
+		/// <summary>The current activity (class, title), its visible views, its fragments and the top dialog.</summary>
+		public string Screen()
+		{
+			var s = new StringBuilder();
+			AndroidHost.Run(() =>
+			{
+				var a = AndroidHost.CurrentActivity;
+				if (a == null)
+				{
+					s.Append("activity: none");
+					return;
+				}
+				s.Append("activity: ").Append(a.GetType().Name).Append(" \"").Append(a.Title).AppendLine("\"");
+				Dump(s, AndroidHost.ContentView(a), "  ");
+				var fragments = AndroidHost.Fragments(a).Select(f => f.GetType().Name).ToList();
+				if (fragments.Count > 0)
+					s.Append("fragments: ").AppendLine(string.Join(", ", fragments));
+				var d = AndroidHost.TopDialog;
+				if (d != null)
+				{
+					s.Append("dialog: ").Append(AndroidHost.DialogName(d));
+					if (AndroidHost.DialogTitle(d) != null)
+						s.Append(" \"").Append(AndroidHost.DialogTitle(d)).Append('"');
+					if (AndroidHost.DialogMessage(d) != null)
+						s.Append(" \"").Append(AndroidHost.DialogMessage(d)).Append('"');
+					foreach (var b in AndroidHost.DialogButtons(d))
+						s.Append(" [").Append(b.Which.ToString().ToLowerInvariant()).Append(": ").Append(b.Text).Append(']');
+					s.AppendLine();
+					if (AndroidHost.DialogContent(d) != null)
+						Dump(s, AndroidHost.DialogContent(d), "  ");
+				}
+			});
+			return s.ToString().TrimEnd();
+		}
+	}
+
+	sealed class CommandException : Exception
+	{
+		public CommandException(string message) : base(message) { }
+	}
+}
