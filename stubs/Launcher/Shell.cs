@@ -1,6 +1,7 @@
 // The host's part (DESIGN 4.9): runs the app on the stand-in Android, prints what a person would see and plays typed taps.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -104,17 +105,17 @@ namespace Launcher
 			switch (parts[0])
 			{
 				case "screen": Print(Screen()); break;
-				case "tap": Ui(() => Find<View>(parts[1]).PerformClick()); break;
-				case "type": Ui(() => { var t = Find<TextView>(parts[1]); t.RequestFocus(); t.Text = Rest(2); }); break;
+				case "tap": Ui(() => Enabled(Find<View>(parts[1])).PerformClick()); break;
+				case "type": Ui(() => { var t = (TextView)Enabled(Find<TextView>(parts[1])); t.RequestFocus(); t.Text = Rest(2); }); break;
 				case "ime": Ui(() => Find<TextView>(parts[1]).OnEditorAction(ImeAction.Done)); break;
 				case "touch": Touch(parts[1], new[] { (MotionEventActions.Down, 1f, 1f), (MotionEventActions.Up, 1f, 1f) }); break;
-				case "check": Ui(() => Find<CompoundButton>(parts[1]).Toggle()); break;
+				case "check": Ui(() => ((CompoundButton)Enabled(Find<CompoundButton>(parts[1]))).Toggle()); break;
 				case "select": Ui(() => Find<AdapterView>(parts[1]).SetSelection(int.Parse(parts[2]))); break;
 				case "item": Ui(() => Item(Find<AdapterView>(parts[1]), int.Parse(parts[2]))); break;
-				case "drag": Drag(parts[1], parts.Skip(2).Select(float.Parse).ToArray()); break;
+				case "drag": Drag(parts[1], parts.Skip(2).Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray()); break;
 				case "alert": Ui(() => { if (!AndroidHost.PressDialogButton(Enum.Parse<DialogButtonType>(parts[1], true))) throw new CommandException("no " + parts[1] + " button"); }); break;
 				case "back": Ui(AndroidHost.Back); break;
-				case "up": Ui(() => AndroidHost.Up()); break;
+				case "up": Ui(() => { if (AndroidHost.TopDialog != null) throw new CommandException("a dialog is open"); AndroidHost.Up(); }); break;
 				case "recreate": Ui(() => AndroidHost.CurrentActivity.Recreate()); break;
 				case "network": HostEnvironment.NetworkAvailable = parts[1] == "on"; break;
 				case "facebook": Xamarin.Facebook.FacebookHost.SetAccount(parts[1], parts[2], parts[3], parts.Length > 4 ? parts[4] : null); break;
@@ -127,9 +128,10 @@ namespace Launcher
 
 		void Until(string[] parts)
 		{
-			bool timed = parts.Length > 2 && double.TryParse(parts[parts.Length - 1], out _);
+			double seconds = 10;
+			bool timed = parts.Length > 2 && double.TryParse(parts[parts.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
 			var text = string.Join(" ", parts.Skip(1).Take(parts.Length - (timed ? 2 : 1)));
-			var end = DateTime.UtcNow.AddSeconds(timed ? double.Parse(parts[parts.Length - 1]) : 10);
+			var end = DateTime.UtcNow.AddSeconds(timed ? seconds : 10);
 			while (!Screen().Contains(text))
 			{
 				if (DateTime.UtcNow > end)
@@ -168,18 +170,33 @@ namespace Launcher
 			Touch(id, events.ToArray());
 		}
 
-		/// <summary>The visible view with the id name (Resource.Id), in the top dialog first, then in the activity.</summary>
+		/// <summary>The visible view with the id name (Resource.Id; NAME#N: the N-th such, from 0), in the top dialog first, then in the activity.</summary>
 		static T Find<T>(string name) where T : View
 		{
-			int id = HostEnvironment.ResourceId("Id", name);
+			var parts = name.Split('#');
+			int id = IdOf(parts[0]), nth = parts.Length > 1 ? int.Parse(parts[1]) : 0;
 			if (id == 0)
-				throw new CommandException("no id " + name);
+				throw new CommandException("no id " + parts[0]);
 			var roots = new[] { AndroidHost.TopDialog == null ? null : AndroidHost.DialogContent(AndroidHost.TopDialog), AndroidHost.CurrentActivity == null ? null : AndroidHost.ContentView(AndroidHost.CurrentActivity) };
-			var found = roots.Where(r => r != null).SelectMany(r => Visible(r, 0)).Select(v => v.View).FirstOrDefault(v => v.Id == id);
+			var found = roots.Where(r => r != null).SelectMany(Visible).Where(v => v.Id == id).Skip(nth).FirstOrDefault();
 			if (AndroidHost.TopDialog != null && found != null && !IsIn(found, AndroidHost.DialogContent(AndroidHost.TopDialog)))
 				throw new CommandException("a dialog is open");
 			return found as T ?? throw new CommandException("no visible " + typeof(T).Name + " " + name);
 		}
+
+		/// <summary>A name of Resource.Id, or android:NAME for Android.Resource.Id (android:list).</summary>
+		static int IdOf(string name)
+		{
+			if (!name.StartsWith("android:"))
+				return HostEnvironment.ResourceId("Id", name);
+			var f = typeof(Android.Resource.Id).GetFields().FirstOrDefault(x => x.Name.Equals(name.Substring(8), StringComparison.OrdinalIgnoreCase));
+			return f == null ? 0 : (int)f.GetValue(null);
+		}
+
+		static string NameOf(int id) =>
+			HostEnvironment.ResourceName(id)?.Name ?? typeof(Android.Resource.Id).GetFields().Where(f => (int)f.GetValue(null) == id).Select(f => "android:" + f.Name.ToLowerInvariant()).FirstOrDefault();
+
+		static View Enabled(View v) => v.Enabled ? v : throw new CommandException(NameOf(v.Id) + " is disabled");
 
 		static bool IsIn(View v, View root)
 		{
@@ -189,21 +206,21 @@ namespace Launcher
 			return false;
 		}
 
-		static IEnumerable<(View View, int Depth)> Visible(View v, int depth)
+		static IEnumerable<View> Visible(View v)
 		{
 			if (v.Visibility != ViewStates.Visible)
 				yield break;
-			yield return (v, depth);
+			yield return v;
 			if (v is ViewGroup g)
 				for (int i = 0; i < g.ChildCount; i++)
-					foreach (var c in Visible(g.GetChildAt(i), depth + 1))
+					foreach (var c in Visible(g.GetChildAt(i)))
 						yield return c;
 		}
 
 		static string Describe(View v)
 		{
 			var s = new StringBuilder(v.GetType().Name);
-			var name = v.Id > 0 ? HostEnvironment.ResourceName(v.Id)?.Name : null;
+			var name = v.Id > 0 ? NameOf(v.Id) : null;
 			s.Append(' ').Append(name ?? "-");
 			if (v is TextView t && !string.IsNullOrEmpty(t.Text))
 				s.Append(" \"").Append(t.Text.Replace("\n", "\\n")).Append('"');
@@ -222,11 +239,20 @@ namespace Launcher
 			return s.ToString();
 		}
 
-		static void Dump(StringBuilder s, View root, string indent)
+		static void Dump(StringBuilder s, View v, string indent)
 		{
-			foreach (var (v, depth) in Visible(root, 0))
-				if (v.Id > 0 || (v is TextView t && !string.IsNullOrEmpty(t.Text)) || v is ImageView)
-					s.Append(indent).Append(new string(' ', depth)).AppendLine(Describe(v));
+			if (v.Visibility != ViewStates.Visible)
+				return;
+			bool shown = v.Id > 0 || (v is TextView t && !string.IsNullOrEmpty(t.Text)) || v is ImageView;
+			if (shown)
+				s.Append(indent).AppendLine(Describe(v));
+			if (v is ViewGroup g)
+				for (int i = 0; i < g.ChildCount; i++)
+				{
+					if (v is AdapterView)
+						s.Append(indent).Append(" row ").Append(i).AppendLine();
+					Dump(s, g.GetChildAt(i), shown ? indent + "  " : indent);
+				}
 		}
 
 		/// <summary>The current activity (class, title), its visible views, its fragments and the top dialog.</summary>

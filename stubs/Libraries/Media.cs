@@ -24,7 +24,7 @@ namespace Plugin.Media
 		public Task<bool> Initialize() => Task.FromResult(true);
 
 		/// <summary>As on Android, the picked picture is copied into the app's storage, so the app may delete the file it gets.</summary>
-		public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
+		public Task<MediaFile> PickPhotoAsync()
 		{
 			var source = CrossMedia.GalleryPath;
 			if (source == null || !File.Exists(source))
@@ -48,12 +48,8 @@ namespace Plugin.Media.Abstractions
 		bool IsTakePhotoSupported { get; }
 		bool IsPickPhotoSupported { get; }
 		Task<bool> Initialize();
-		Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null);
+		Task<MediaFile> PickPhotoAsync();
 		Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options);
-	}
-
-	public class PickMediaOptions
-	{
 	}
 
 	public class StoreCameraMediaOptions

@@ -24,14 +24,12 @@ namespace Android.App
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ApplicationAttribute : Attribute
 	{
-		public string Label { get; set; }
 	}
 
 	public enum Result
 	{
 		Canceled = 0,
-		Ok = -1,
-		FirstUser = 1
+		Ok = -1
 	}
 
 	public class Application : ContextWrapper
@@ -86,7 +84,6 @@ namespace Android.App
 		public bool IsDestroyed { get; private set; }
 		public Window Window => window ??= new Window(this);
 		public IWindowManager WindowManager => AndroidHost.WindowManager;
-		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 		public FragmentManager FragmentManager => fragmentManager;
 
 		public Intent ParentActivityIntent => Attribute?.ParentActivity == null ? null : new Intent(this, Attribute.ParentActivity);
@@ -97,13 +94,6 @@ namespace Android.App
 			LayoutInflater.From(this).Inflate(layoutResID, Content, true);
 		}
 
-		public void SetContentView(View view)
-		{
-			Content.RemoveAllViews();
-			Content.AddView(view);
-		}
-
-		public View FindViewById(int id) => Content.FindViewById(id);
 		public T FindViewById<T>(int id) where T : View => Content.FindViewById<T>(id);
 
 		public void RunOnUiThread(Action action)

@@ -38,18 +38,12 @@ namespace Android.App
 		internal Activity OwnerActivity => AndroidHost.ActivityOf(Context);
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
-		protected virtual void OnStart() { }
-		protected virtual void OnStop() { }
 
 		public void SetContentView(int layoutResID) => ContentView = LayoutInflater.From(Context).Inflate(layoutResID, null, false);
 		public void SetContentView(View view) => ContentView = view;
-		public View FindViewById(int id) => ContentView?.FindViewById(id);
 		public T FindViewById<T>(int id) where T : View => ContentView?.FindViewById<T>(id);
 
-		public void SetTitle(int titleId) => Title = Context.GetString(titleId);
-		public void SetTitle(string title) => Title = title;
 		public void SetCancelable(bool flag) => Cancelable = flag;
-		public void SetCanceledOnTouchOutside(bool cancel) { }
 		public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
 		public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => cancelListener = listener;
 
@@ -62,7 +56,6 @@ namespace Android.App
 				created = true;
 				OnCreate(null);
 			}
-			OnStart();
 			IsShowing = true;
 			AndroidHost.DialogShown(this);
 		}
@@ -80,7 +73,6 @@ namespace Android.App
 			if (!IsShowing)
 				return;
 			Hide();
-			OnStop();
 			dismissListener?.OnDismiss(this);
 			Fragment?.DismissInternal();
 		}
@@ -110,8 +102,6 @@ namespace Android.App
 		internal override string Message => message;
 		internal override IEnumerable<(DialogButtonType Which, string Text)> ButtonTexts => buttons.OrderBy(b => -(int)b.Key).Select(b => (b.Key, b.Value.Text));
 		internal override Button ButtonOf(DialogButtonType which) => views.TryGetValue(which, out var b) ? b : null;
-
-		public void SetMessage(string message) => this.message = message;
 
 		public Button GetButton(int whichButton) => ButtonOf((DialogButtonType)whichButton);
 
@@ -148,31 +138,18 @@ namespace Android.App
 				return this;
 			}
 
-			public Builder SetTitle(int titleId) { dialog.SetTitle(titleId); return this; }
-			public Builder SetTitle(string title) { dialog.SetTitle(title); return this; }
-			public Builder SetMessage(int messageId) { dialog.message = Context.GetString(messageId); return this; }
+			public Builder SetTitle(int titleId) { dialog.Title = Context.GetString(titleId); return this; }
 			public Builder SetMessage(string message) { dialog.message = message; return this; }
-			public Builder SetView(View view) { dialog.SetContentView(view); return this; }
-			public Builder SetCancelable(bool cancelable) { dialog.SetCancelable(cancelable); return this; }
 			public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) { dialog.SetOnDismissListener(listener); return this; }
 			public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { dialog.SetOnCancelListener(listener); return this; }
 			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, Context.GetString(textId), handler, null);
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, handler, null);
 			public Builder SetPositiveButton(int textId, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Positive, Context.GetString(textId), null, listener);
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, Context.GetString(textId), handler, null);
-			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, handler, null);
 			public Builder SetNegativeButton(int textId, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Negative, Context.GetString(textId), null, listener);
 			public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Neutral, Context.GetString(textId), handler, null);
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Neutral, text, handler, null);
 			public Builder SetNeutralButton(int textId, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Neutral, Context.GetString(textId), null, listener);
 
 			public AlertDialog Create() => dialog;
-
-			public AlertDialog Show()
-			{
-				dialog.Show();
-				return dialog;
-			}
 		}
 	}
 

@@ -32,8 +32,6 @@ namespace Android.App
 
 		public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
 
-		public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
-
 		public void Dismiss() => DismissInternal();
 
 		public virtual void OnCancel(IDialogInterface dialog) { }
@@ -45,7 +43,6 @@ namespace Android.App
 	{
 		internal FragmentManager(Activity host) : base(host) { }
 
-		public Fragment FindFragmentById(int id) => FindById(id) as Fragment;
 		public Fragment FindFragmentByTag(string tag) => FindByTag(tag) as Fragment;
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 	}
@@ -54,12 +51,6 @@ namespace Android.App
 	{
 		internal FragmentTransaction(FragmentManager manager) : base(manager) { }
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) { AddOp(fragment, containerViewId, null); return this; }
-		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { AddOp(fragment, containerViewId, tag); return this; }
 		public FragmentTransaction Add(Fragment fragment, string tag) { AddOp(fragment, 0, tag); return this; }
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) { ReplaceOp(fragment, containerViewId, null); return this; }
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { ReplaceOp(fragment, containerViewId, tag); return this; }
-		public FragmentTransaction Remove(Fragment fragment) { RemoveOp(fragment); return this; }
-		public FragmentTransaction AddToBackStack(string name) => this;
 	}
 }

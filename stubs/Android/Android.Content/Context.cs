@@ -1,7 +1,6 @@
 // Stand-in for Android.Content.Context, ContextWrapper and Intent (Mono.Android): services, files and resources come from the host.
 using System;
 using System.IO;
-using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
@@ -61,17 +60,13 @@ namespace Android.Content
 
 	public enum FileCreationMode
 	{
-		Private = 0,
-		Append = 32768
+		Private = 0
 	}
 
 	[Flags]
 	public enum ActivityFlags
 	{
-		NoHistory = 0x40000000,
-		SingleTop = 0x20000000,
 		NewTask = 0x10000000,
-		ClearTop = 0x4000000,
 		ClearTask = 0x8000
 	}
 

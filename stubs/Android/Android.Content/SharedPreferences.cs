@@ -28,9 +28,9 @@ namespace Android.Content
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		readonly string file;
 
-		SharedPreferences(string name)
+		SharedPreferences(string file)
 		{
-			file = Path.Combine(HostEnvironment.DataDirectory, "shared_prefs", name + ".xml");
+			this.file = file;
 			if (File.Exists(file))
 				foreach (var e in XDocument.Load(file).Root.Elements())
 					values[(string)e.Attribute("name")] = e.Name == "boolean" ? (object)(bool)e.Attribute("value") : e.Value;
@@ -38,10 +38,11 @@ namespace Android.Content
 
 		internal static SharedPreferences Get(string name)
 		{
+			var file = Path.Combine(HostEnvironment.DataDirectory, "shared_prefs", name + ".xml");
 			lock (all)
 			{
-				if (!all.TryGetValue(name, out var p))
-					all[name] = p = new SharedPreferences(name);
+				if (!all.TryGetValue(file, out var p))
+					all[file] = p = new SharedPreferences(file);
 				return p;
 			}
 		}

@@ -43,7 +43,6 @@ namespace Android.OS
 		public static class VERSION
 		{
 			public static string Sdk => "28";
-			public static string Release => "9";
 		}
 	}
 

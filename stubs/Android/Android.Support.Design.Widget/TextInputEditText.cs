@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.Design.Widget (design library): TextInputEditText is an EditText, TextInputLayout a plain container.
+// Stand-in for Android.Support.Design.Widget (design library): an EditText.
 using Android.Content;
 using Android.Util;
 using Android.Widget;
@@ -9,11 +9,5 @@ namespace Android.Support.Design.Widget
 	{
 		public TextInputEditText(Context context) : base(context) { }
 		public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
-	public class TextInputLayout : LinearLayout
-	{
-		public TextInputLayout(Context context) : base(context) { }
-		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }

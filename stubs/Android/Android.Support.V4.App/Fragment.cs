@@ -80,8 +80,6 @@ namespace Android.Support.V4.App
 
 		public void SetStyle(int style, int theme) { }
 
-		public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
-
 		public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
 
 		public void Dismiss() => DismissInternal();
@@ -104,12 +102,8 @@ namespace Android.Support.V4.App
 	{
 		internal FragmentTransaction(FragmentManager manager) : base(manager) { }
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) { AddOp(fragment, containerViewId, null); return this; }
-		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { AddOp(fragment, containerViewId, tag); return this; }
 		public FragmentTransaction Add(Fragment fragment, string tag) { AddOp(fragment, 0, tag); return this; }
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment) { ReplaceOp(fragment, containerViewId, null); return this; }
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { ReplaceOp(fragment, containerViewId, tag); return this; }
 		public FragmentTransaction Remove(Fragment fragment) { RemoveOp(fragment); return this; }
-		public FragmentTransaction AddToBackStack(string name) => this;
 	}
 }

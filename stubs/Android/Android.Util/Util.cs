@@ -16,15 +16,12 @@ namespace Android.Util
 	public interface IAttributeSet
 	{
 		int AttributeCount { get; }
-		string GetAttributeName(int index);
-		string GetAttributeValue(int index);
 		string GetAttributeValue(string @namespace, string name);
 	}
 
 	public class DisplayMetrics : Java.Lang.Object
 	{
 		public float Density { get; set; } = HostEnvironment.Density;
-		public float ScaledDensity { get; set; } = HostEnvironment.Density;
 		public int WidthPixels { get; set; } = HostEnvironment.DisplayWidth;
 		public int HeightPixels { get; set; } = HostEnvironment.DisplayHeight;
 	}
@@ -43,8 +40,6 @@ namespace Android.Util
 		}
 
 		public int AttributeCount => attrs.Length;
-		public string GetAttributeName(int index) => attrs[index].Name.LocalName;
-		public string GetAttributeValue(int index) => attrs[index].Value;
 		public string GetAttributeValue(string @namespace, string name) =>
 			attrs.FirstOrDefault(a => a.Name.LocalName == name && (@namespace == null || a.Name.NamespaceName == @namespace))?.Value;
 

@@ -95,14 +95,12 @@ namespace Android.Views
 				if (types.TryGetValue(tag, out var t))
 					return t;
 				var assemblies = new List<Assembly> { typeof(View).Assembly };
-				if (HostEnvironment.AppAssembly != null)
-				{
-					assemblies.Add(HostEnvironment.AppAssembly);
-					foreach (var r in HostEnvironment.AppAssembly.GetReferencedAssemblies())
-						try { assemblies.Add(Assembly.Load(r)); } catch (Exception) { }
-				}
+				var app = HostEnvironment.AppAssembly;
+				if (app != null)
+					assemblies.AddRange(app.GetReferencedAssemblies().Select(Assembly.Load).Append(app)
+						.Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "Mono.Android")));
 				var names = tag.Contains('.') ? new[] { tag } : new[] { "Android.Widget." + tag, "Android.Views." + tag, "Android.Webkit." + tag };
-				t = assemblies.Distinct().SelectMany(a => a.GetTypes())
+				t = assemblies.SelectMany(a => a.GetTypes())
 					.FirstOrDefault(x => typeof(View).IsAssignableFrom(x) && names.Contains(x.FullName, StringComparer.OrdinalIgnoreCase));
 				if (t != null)
 					types[tag] = t;

@@ -22,8 +22,8 @@ namespace Android.Views
 		EventHandler click;
 		IOnTouchListener touchListener;
 		ViewPropertyAnimator animator;
-		bool enabled = true;
 		internal int minWidth = -1, maxWidth = int.MaxValue;
+		float x, y;
 
 		public View(Context context)
 		{
@@ -56,8 +56,8 @@ namespace Android.Views
 
 		public Context Context { get; }
 		public int Id { get; set; } = -1;
-		public virtual ViewStates Visibility { get; set; }
-		public virtual bool Enabled { get => enabled; set => enabled = value; }
+		public ViewStates Visibility { get; set; }
+		public bool Enabled { get; set; } = true;
 		public bool Clickable { get; set; }
 		public bool Focusable { get; set; }
 		public bool IsFocused => focused == this;
@@ -81,7 +81,6 @@ namespace Android.Views
 		public float GetY() => y;
 		public void SetX(float value) => x = value;
 		public void SetY(float value) => y = value;
-		internal float x, y;
 
 		public event EventHandler Click
 		{
@@ -176,7 +175,7 @@ namespace Android.Views
 
 		public bool PostDelayed(Action action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
 
-		/// <summary>A size from the layout parameters, else from the content (text length, children).</summary>
+		/// <summary>A size from an exact spec, else the layout parameters, else the content (a TextView's text).</summary>
 		public void Measure(int widthMeasureSpec, int heightMeasureSpec)
 		{
 			var lp = LayoutParameters;

@@ -18,15 +18,8 @@ namespace Android.Views
 		public int ChildCount => children.Count;
 
 		public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-		public int IndexOfChild(View child) => children.IndexOf(child);
 
 		public virtual void AddView(View child) => AddView(child, -1);
-
-		public virtual void AddView(View child, LayoutParams @params)
-		{
-			child.LayoutParameters = @params;
-			AddView(child, -1);
-		}
 
 		public virtual void AddView(View child, int index)
 		{
@@ -88,8 +81,6 @@ namespace Android.Views
 				Height = height;
 			}
 
-			public LayoutParams(LayoutParams source) : this(source.Width, source.Height) { }
-
 			public int Width { get; set; }
 			public int Height { get; set; }
 		}
@@ -97,7 +88,6 @@ namespace Android.Views
 		public class MarginLayoutParams : LayoutParams
 		{
 			public MarginLayoutParams(int width, int height) : base(width, height) { }
-			public MarginLayoutParams(LayoutParams source) : base(source) { }
 
 			public int LeftMargin { get; set; }
 			public int TopMargin { get; set; }

@@ -25,10 +25,8 @@ namespace Android.Views
 		MotionEvent() { }
 
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState) =>
-			new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y };
+			new MotionEvent { Action = action, x = x, y = y };
 
-		public long DownTime { get; private set; }
-		public long EventTime { get; private set; }
 		public MotionEventActions Action { get; private set; }
 
 		public float GetX() => x;
@@ -46,11 +44,9 @@ namespace Android.Views
 		internal ViewPropertyAnimator(View view) { this.view = view; }
 
 		public ViewPropertyAnimator X(float value) { view.SetX(value); return this; }
-		public ViewPropertyAnimator Y(float value) { view.SetY(value); return this; }
 		public ViewPropertyAnimator ScaleX(float value) { view.ScaleX = value; return this; }
 		public ViewPropertyAnimator ScaleY(float value) { view.ScaleY = value; return this; }
 		public ViewPropertyAnimator Alpha(float value) { view.Alpha = value; return this; }
-		public ViewPropertyAnimator Rotation(float value) { view.Rotation = value; return this; }
 		public ViewPropertyAnimator SetStartDelay(long startDelay) => this;
 		public ViewPropertyAnimator SetDuration(long duration) => this;
 
@@ -70,9 +66,7 @@ namespace Android.Views
 
 	public class Window : Java.Lang.Object
 	{
-		public Window(Context context) { Context = context; }
-
-		public Context Context { get; }
+		public Window(Context context) { }
 
 		public void SetSoftInputMode(SoftInput mode) { }
 		public void SetLayout(int width, int height) { }

@@ -106,6 +106,7 @@ namespace Android.Widget
 					b.Changed += DataChanged;
 				selected = value != null && value.Count > 0 ? 0 : InvalidPosition;
 				notified = InvalidPosition;
+				RemoveAllViews();
 				DataChanged();
 			}
 		}

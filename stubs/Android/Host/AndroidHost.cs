@@ -19,9 +19,6 @@ namespace Android.Runtime
 
 		public static Application App { get; private set; }
 
-		/// <summary>The back stack, bottom first.</summary>
-		public static IReadOnlyList<Activity> Activities => stack;
-
 		public static Activity CurrentActivity => stack.LastOrDefault(a => !a.Finishing) ?? stack.LastOrDefault();
 
 		/// <summary>The top open dialog of the current activity, or null.</summary>
@@ -29,11 +26,13 @@ namespace Android.Runtime
 
 		internal static IWindowManager WindowManager { get; } = new WindowManagerImpl();
 
-		/// <summary>Creates the [Application] class of HostEnvironment.AppAssembly, puts the preferences, runs OnCreate and starts the launcher activity.</summary>
+		/// <summary>Creates the [Application] class of HostEnvironment.AppAssembly, puts the preferences, runs OnCreate and starts the launcher activity (a new start forgets the previous app's screens).</summary>
 		public static void Start(IDictionary<string, string> preferences)
 		{
 			Run(() =>
 			{
+				stack.Clear();
+				dialogs.Clear();
 				using (var editor = SharedPreferences.Get(PackageManager.Manifest.Package + "_preferences").Edit())
 				{
 					foreach (var kv in preferences ?? new Dictionary<string, string>())

@@ -22,11 +22,7 @@ namespace Android.Runtime
 		ViewGroup container;
 
 		public Bundle Arguments { get; set; }
-		public string Tag => FragmentTag;
-		public int Id => ContainerId;
 		public View View { get; private set; }
-		public bool IsAdded => Manager != null;
-		public bool IsResumed => State == ResumedState;
 		public bool RetainInstance { get; set; }
 		public Context Context => Manager?.Host;
 		public Resources Resources => Resources.Instance;
@@ -35,7 +31,6 @@ namespace Android.Runtime
 
 		public string GetString(int resId) => Resources.GetString(resId);
 
-		public virtual void OnAttach(Context context) { }
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
@@ -46,7 +41,6 @@ namespace Android.Runtime
 		public virtual void OnStop() { }
 		public virtual void OnDestroyView() { }
 		public virtual void OnDestroy() { }
-		public virtual void OnDetach() { }
 		public virtual void OnSaveInstanceState(Bundle outState) { }
 
 		internal virtual void DialogCancelled() { }
@@ -65,7 +59,7 @@ namespace Android.Runtime
 			while (State < target)
 				switch (++State)
 				{
-					case CreatedState: OnAttach(Manager.Host); OnCreate(Saved); break;
+					case CreatedState: OnCreate(Saved); break;
 					case ActivityCreatedState: CreateView(); break;
 					case StartedState: OnStart(); DialogInternal?.Show(); break;
 					case ResumedState: OnResume(); break;
@@ -76,7 +70,7 @@ namespace Android.Runtime
 					case ResumedState: OnPause(); break;
 					case StartedState: OnStop(); DialogInternal?.Hide(); break;
 					case ActivityCreatedState: DestroyView(); break;
-					case CreatedState: OnDestroy(); OnDetach(); break;
+					case CreatedState: OnDestroy(); break;
 				}
 		}
 
@@ -154,22 +148,20 @@ namespace Android.Runtime
 		internal FragmentBase FindById(int id) => Added.LastOrDefault(f => f.ContainerId == id);
 		internal FragmentBase FindByTag(string tag) => Added.LastOrDefault(f => f.FragmentTag == tag);
 
-		public bool ExecutePendingTransactions()
+		internal void ExecutePendingTransactions()
 		{
-			bool any = pending.Count > 0;
 			while (pending.Count > 0)
 			{
 				var op = pending[0];
 				pending.RemoveAt(0);
 				op();
 			}
-			return any;
 		}
 
 		internal void Enqueue(Action ops)
 		{
 			pending.Add(ops);
-			Looper.MainLooper.Post(() => ExecutePendingTransactions(), 0);
+			Looper.MainLooper.Post(ExecutePendingTransactions, 0);
 		}
 
 		internal void Attach(FragmentBase f, int containerId, string tag)
@@ -249,7 +241,5 @@ namespace Android.Runtime
 			manager.Enqueue(() => list.ForEach(op => op()));
 			return 0;
 		}
-
-		public int CommitAllowingStateLoss() => Commit();
 	}
 }
