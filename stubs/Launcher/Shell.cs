@@ -224,6 +224,8 @@ namespace Launcher
 			s.Append(' ').Append(name ?? "-");
 			if (v is TextView t && !string.IsNullOrEmpty(t.Text))
 				s.Append(" \"").Append(t.Text.Replace("\n", "\\n")).Append('"');
+			if (v is Android.Webkit.WebView w && w.LoadedData != null)
+				s.Append(" \"").Append(System.Text.RegularExpressions.Regex.Replace(w.LoadedData, "<[^>]*>|\\s+", " ").Trim()).Append('"');
 			if (v is CompoundButton c)
 				s.Append(c.Checked ? " checked" : " unchecked");
 			if (v is ListView l)

@@ -33,6 +33,10 @@ namespace Android.Runtime
 			{
 				stack.Clear();
 				dialogs.Clear();
+				// As on Mono.Android, Environment.SpecialFolder.Personal is the app's files folder.
+				var files = System.IO.Path.Combine(HostEnvironment.DataDirectory, "files");
+				System.IO.Directory.CreateDirectory(files);
+				System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
 				using (var editor = SharedPreferences.Get(PackageManager.Manifest.Package + "_preferences").Edit())
 				{
 					foreach (var kv in preferences ?? new Dictionary<string, string>())
