@@ -29,7 +29,6 @@ namespace Android.Util
 	/// <summary>The attributes of one layout element, read by the views the inflater builds.</summary>
 	internal sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
 	{
-		static Dictionary<string, string> dimens;
 		readonly XAttribute[] attrs;
 		readonly Context context;
 
@@ -81,8 +80,6 @@ namespace Android.Util
 				return ViewGroup.LayoutParams.MatchParent;
 			if (v == "wrap_content")
 				return ViewGroup.LayoutParams.WrapContent;
-			if (v.StartsWith("@dimen/"))
-				Dimens.TryGetValue(v.Substring(7), out v);
 			var m = Regex.Match(v ?? "", @"^(-?[\d.]+)\s*([a-z]*)$");
 			if (!m.Success)
 				return def;
@@ -92,27 +89,7 @@ namespace Android.Util
 
 		public ViewGroup.MarginLayoutParams LayoutParams()
 		{
-			var lp = new ViewGroup.MarginLayoutParams(Dimension("layout_width", -2), Dimension("layout_height", -2));
-			int all = Dimension("layout_margin", 0), h = Dimension("layout_marginHorizontal", all), v = Dimension("layout_marginVertical", all);
-			lp.SetMargins(Dimension("layout_marginLeft", Dimension("layout_marginStart", h)), Dimension("layout_marginTop", v),
-				Dimension("layout_marginRight", Dimension("layout_marginEnd", h)), Dimension("layout_marginBottom", v));
-			return lp;
-		}
-
-		static Dictionary<string, string> Dimens
-		{
-			get
-			{
-				if (dimens != null)
-					return dimens;
-				var all = new Dictionary<string, string>();
-				var dir = HostEnvironment.AppFile("Resources/values");
-				if (Directory.Exists(dir))
-					foreach (var file in Directory.GetFiles(dir, "*.xml"))
-						foreach (var e in XDocument.Load(file).Root.Elements("dimen"))
-							all[(string)e.Attribute("name")] = e.Value.Trim();
-				return dimens = all;
-			}
+			return new ViewGroup.MarginLayoutParams(Dimension("layout_width", -2), Dimension("layout_height", -2));
 		}
 	}
 }
