@@ -65,7 +65,8 @@ namespace ContestServer
 			builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 			var cfg = builder.Configuration;
 			var app = builder.Build();
-			bool apiAttive = cfg.GetValue("api-attive", true);
+			bool apiAttive = cfg.GetValue("api-attive", true), giocabili = cfg.GetValue("giocabile", true);
+			int statoVerifica = cfg.GetValue("stato-verifica", 0);
 			int lifetime = cfg.GetValue("token-lifetime", 3600);
 			var rnd = cfg["seed"] != null ? new Random(cfg.GetValue<int>("seed")) : new Random();
 			var users = new List<User>();
@@ -100,7 +101,7 @@ namespace ContestServer
 			string Img(HttpContext c, User u) => u.avatarName == null ? "" : c.Request.Scheme + "://" + c.Request.Host + "/avatars/" + u.avatarName;
 			object Profile(HttpContext c, User u, string token) => new { id = u.id, accessToken = token, email = u.email, nome = u.nome, cognome = u.cognome, dataNascita = u.dataNascita, img = Img(c, u), emailVerificata = u.emailVerificata };
 			Receipt Own(HttpContext c, User u) => receipts.FirstOrDefault(r => r.user == u && r.id.ToString() == (string)c.Request.RouteValues["id"]);
-			object Plays(Receipt r) => new { id = r.id, giocabile = r.plays.Any(p => !p.giocata), giocate = new { data = r.plays.OrderBy(p => !p.giocata).Select(PlayJson) } };
+			object Plays(Receipt r) => new { id = r.id, giocabile = giocabili && r.plays.Any(p => !p.giocata), giocate = new { data = r.plays.OrderBy(p => !p.giocata).Select(PlayJson) } };
 
 			Map("GET", "/stato", false, (c, b, u) => Ok(new
 			{
@@ -108,8 +109,8 @@ namespace ContestServer
 				versione = cfg["versione"] ?? "1.0.0",
 				versioneMinima = cfg["versione-minima"] ?? "1.0.0",
 				downloadUrl = cfg["download-url"] ?? "https://play.google.com/store/apps/details?id=com.evtanix.concorso",
-				testoPrivacy = c.Request.Scheme + "://" + c.Request.Host + "/privacy",
-				testoRegolamento = c.Request.Scheme + "://" + c.Request.Host + "/regolamento"
+				testoPrivacy = cfg["link-privacy"] ?? c.Request.Scheme + "://" + c.Request.Host + "/privacy",
+				testoRegolamento = cfg["link-regolamento"] ?? c.Request.Scheme + "://" + c.Request.Host + "/regolamento"
 			}));
 			Map("POST", "/auth/token", false, (c, b, u) =>
 			{
@@ -231,10 +232,10 @@ namespace ContestServer
 					data = r.data,
 					giocate = r.plays.Count,
 					giocateEffettuate = r.plays.Count(p => p.giocata),
-					giocabile = r.plays.Any(p => !p.giocata),
+					giocabile = giocabili && r.plays.Any(p => !p.giocata),
 					vincite = r.plays.Any(p => p.giocata && p.vincita),
 					dataPrimaGiocata = r.dataPrimaGiocata,
-					statoVerifica = 0
+					statoVerifica
 				})
 			}));
 			Map("GET", "/scontrini/{id:int}", true, (c, b, u) => Own(c, u) is Receipt r ? Ok(Plays(r)) : Error(404, "Scontrino non trovato"));

@@ -17,16 +17,19 @@ namespace EvtaNix.Tests
 		readonly Shell shell;
 		public readonly string DataDirectory;
 		public readonly string Host;
+		/// <summary>Everything the launcher printed, from the start on.</summary>
+		public readonly StringWriter Log = new StringWriter();
 
-		public AppSession(params string[] serverArgs) : this(null, serverArgs) { }
+		public AppSession(params string[] serverArgs) : this(serverArgs, null) { }
 
-		public AppSession(string dataDirectory, params string[] serverArgs)
+		/// <summary>Reuses the data folder (a second start of the same install).</summary>
+		public AppSession(string[] serverArgs, string dataDirectory)
 		{
 			server = ContestServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", "1" }.Concat(serverArgs).ToArray());
 			server.StartAsync().GetAwaiter().GetResult();
 			Host = server.Urls.First();
 			DataDirectory = dataDirectory ?? Path.Combine(Path.GetTempPath(), "evtanix-test-" + Guid.NewGuid().ToString("N"));
-			shell = new Shell(new[] { "--data", DataDirectory, "--pref", "host=" + Host + "/api" }, TextWriter.Null);
+			shell = new Shell(new[] { "--data", DataDirectory, "--pref", "host=" + Host + "/api" }, Log);
 			shell.Start();
 		}
 
@@ -34,7 +37,7 @@ namespace EvtaNix.Tests
 		public string Run(string command)
 		{
 			var output = shell.Run(command);
-			Assert.False(output.StartsWith("error:") || output.Contains("uncaught:"), command + "\n" + output);
+			Assert.False(output.StartsWith("error:") || output.Contains("\nerror:") || output.Contains("uncaught:"), command + "\n" + output);
 			return output;
 		}
 

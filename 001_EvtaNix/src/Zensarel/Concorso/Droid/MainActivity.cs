@@ -79,6 +79,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             // The menu starts hidden one full screen width to the left; OpenMenu slides it in to
             // X=0.
             menuLayout.SetX(-DisplayWidth);
+            menuOpened = false;
             ConcorsoApp.concorsoManager.Clear();
 
             if (menuFragment == null)
