@@ -171,9 +171,11 @@ namespace Android.Views
 
 		public ViewPropertyAnimator Animate() => animator ??= new ViewPropertyAnimator(this);
 
-		public bool Post(Action action) => new Handler(Looper.MainLooper).Post(action);
+		public bool Post(Action action) => PostDelayed(action, 0);
 
-		public bool PostDelayed(Action action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
+		// As on a device, the view of a destroyed activity runs no posted action.
+		public bool PostDelayed(Action action, long delayMillis) =>
+			new Handler(Looper.MainLooper).PostDelayed(() => { if (!(Context is Android.App.Activity a && a.IsDestroyed)) action(); }, delayMillis);
 
 		/// <summary>A size from an exact spec, else the layout parameters, else the content (a TextView's text).</summary>
 		public void Measure(int widthMeasureSpec, int heightMeasureSpec)
