@@ -155,8 +155,16 @@ namespace Launcher
 			foreach (var e in events)
 				Ui(() =>
 				{
-					view ??= Find<View>(id);
-					view.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), e.Action, e.X, e.Y, 0));
+					var ev = MotionEvent.Obtain(down, SystemClock.UptimeMillis(), e.Action, e.X, e.Y, 0);
+					if (view != null)
+					{
+						view.DispatchTouchEvent(ev);
+						return;
+					}
+					// As a device's hit test: without #N, the first view with the id that takes the touch (list rows share ids).
+					view = Find<View>(id);
+					for (int n = 1; !view.DispatchTouchEvent(ev) && !id.Contains('#'); n++)
+						try { view = Find<View>(id + "#" + n); } catch (CommandException) { break; }
 				});
 		}
 
