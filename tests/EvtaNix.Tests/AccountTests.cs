@@ -20,14 +20,7 @@ namespace EvtaNix.Tests
 		const string Closed = "menu_layout x=-1080";
 
 		/// <summary>Waits until the screen shows the text and no progress dialog (at most 20 s more).</summary>
-		static string Idle(AppSession app, string text)
-		{
-			app.Until(text);
-			string s;
-			for (int i = 0; (s = app.Screen()).Contains("dialog: ProgressDialog") && i < 400; i++)
-				Thread.Sleep(50);
-			return s;
-		}
+		static string Idle(AppSession app, string text) => app.Idle(text, loadingSeconds: 20);
 
 		/// <summary>Taps, reads the alert with the message and closes it.</summary>
 		static void Alert(AppSession app, string tap, string message)

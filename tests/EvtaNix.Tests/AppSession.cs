@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Launcher;
 using Microsoft.AspNetCore.Builder;
@@ -48,6 +49,16 @@ namespace EvtaNix.Tests
 		{
 			Run("until " + text + " " + seconds);
 			return Screen();
+		}
+
+		/// <summary>Waits until the screen shows the text and no progress dialog is open, and returns the screen.</summary>
+		public string Idle(string text, int seconds = 10, int loadingSeconds = 10)
+		{
+			Until(text, seconds);
+			string s;
+			for (var end = DateTime.UtcNow.AddSeconds(loadingSeconds); (s = Screen()).Contains("dialog: ProgressDialog"); Thread.Sleep(50))
+				Assert.True(DateTime.UtcNow < end, "still loading");
+			return s;
 		}
 
 		/// <summary>Runs the commands one per line.</summary>

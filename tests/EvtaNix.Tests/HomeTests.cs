@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Android.Runtime;
 using EvtaNix.Libs.Shared;
 using Launcher;
@@ -15,15 +14,6 @@ namespace EvtaNix.Tests
 	/// <summary>Start, Home and its service states, the side menu and the static pages.</summary>
 	public class HomeTests
 	{
-		static string Idle(AppSession app, string text)
-		{
-			app.Until(text);
-			string s;
-			for (int i = 0; (s = app.Screen()).Contains("dialog: ProgressDialog") && i < 200; i++)
-				Thread.Sleep(50);
-			return s;
-		}
-
 		static bool MenuOpen(string screen) => !screen.Contains("menu_layout x=");
 
 		static void Register(AppSession app, string email, string newEmail = null)
@@ -41,7 +31,7 @@ namespace EvtaNix.Tests
 		public void StartShowsSplashThenHomeWhichKeepsTheLinksAndTheDownloadUrl()
 		{
 			using var app = new AppSession(new[] { "--download-url", "https://example.com/grattapp.apk" });
-			var screen = Idle(app, "MainActivity");
+			var screen = app.Idle("MainActivity");
 			Assert.Contains("btnGioca \"GIOCA\"", screen);
 			Assert.Contains("btn_login \"ACCEDI\"", screen);
 			Assert.Matches("activity: SplashActivity[^\n]*\n(.*\n)*activity: MainActivity", app.Log.ToString());
@@ -104,7 +94,7 @@ namespace EvtaNix.Tests
 		public void MenuOpensAndClosesAndEachButtonReachesItsScreen()
 		{
 			using var app = new AppSession();
-			Assert.False(MenuOpen(Idle(app, "MainActivity")));
+			Assert.False(MenuOpen(app.Idle("MainActivity")));
 			app.Run("tap btnMenu");
 			Assert.True(MenuOpen(app.Screen()));
 			app.Run("tap btnMenu");
@@ -116,10 +106,10 @@ namespace EvtaNix.Tests
 				("btn_privacy", "PrivacyActivity"), ("btn_contattaci", "ContattiActivity"), ("btn_settings", "SettingsActivity") })
 			{
 				app.Run("tap " + button);
-				Idle(app, "activity: " + activity);
+				app.Idle("activity: " + activity);
 				app.Run("back");
 				app.Run("tap btnMenu");
-				Assert.True(MenuOpen(Idle(app, "MainActivity")), button);
+				Assert.True(MenuOpen(app.Idle("MainActivity")), button);
 			}
 		}
 
@@ -128,17 +118,17 @@ namespace EvtaNix.Tests
 		{
 			using var app = new AppSession();
 			Register(app, "mario.rossi@example.com");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			app.Do("tap btnMenu\ntap btn_login\ntype txtEMail mario.rossi@example.com\ntype txtPassword segreto1\ntap btnAccedi");
-			var screen = Idle(app, "text_user_name");
+			var screen = app.Idle("text_user_name");
 			Assert.True(MenuOpen(screen));
 			Assert.Contains("text_user_name \"Mario Rossi\"", screen);
 			Assert.Contains("text_email \"mario.rossi@example.com\"", screen);
 			Assert.DoesNotContain("btn_login", screen);
 			app.Run("tap user_icon");
-			Assert.Contains("email \"mario.rossi@example.com\"", Idle(app, "activity: EditProfileActivity"));
+			Assert.Contains("email \"mario.rossi@example.com\"", app.Idle("activity: EditProfileActivity"));
 			app.Do("back\ntap btnMenu\ntap btn_giocate");
-			Idle(app, "activity: ListaScontriniActivity");
+			app.Idle("activity: ListaScontriniActivity");
 		}
 
 		[Fact]
@@ -147,7 +137,7 @@ namespace EvtaNix.Tests
 			typeof(ConcorsoManager).GetProperty("linkPrivacy").SetValue(null, null);
 			typeof(ConcorsoManager).GetProperty("linkRegolamento").SetValue(null, null);
 			using var app = new AppSession(new[] { "--link-privacy", "", "--link-regolamento", "" });
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			app.Do("tap btnMenu\ntap btn_regolamento");
 			Assert.Contains("\"Regolamento non disponibile.\"", app.Screen());
 			app.Do("alert positive\ntap btn_privacy");
@@ -161,19 +151,19 @@ namespace EvtaNix.Tests
 		{
 			using var app = new AppSession();
 			Register(app, "mario.rossi@example.com", "nuovo.indirizzo@example.com");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			app.Do("tap btnMenu\ntap btn_premi");
-			Assert.Contains("Gratta e scopri subito se hai vinto", Idle(app, "activity: PremiActivity"));
+			Assert.Contains("Gratta e scopri subito se hai vinto", app.Idle("activity: PremiActivity"));
 			app.Run("up");
 			app.Do("tap btnGioca\ntype txtEMail nuovo.indirizzo@example.com\ntype txtPassword segreto1\ntap btnAccedi");
-			Assert.Contains("all'indirizzo (nuovo.indirizzo@example.com) per confermare", Idle(app, "activity: ConfermaEmailActivity"));
+			Assert.Contains("all'indirizzo (nuovo.indirizzo@example.com) per confermare", app.Idle("activity: ConfermaEmailActivity"));
 			Assert.Equal("nuovo.indirizzo@example.com", ApplicationManagerBase.EMail);
 			app.Run("up");
-			Idle(app, "activity: MainActivity");
+			app.Idle("activity: MainActivity");
 			app.Run("tap btnGioca");
-			Idle(app, "activity: ConfermaEmailActivity");
+			app.Idle("activity: ConfermaEmailActivity");
 			app.Run("back");
-			Assert.Contains("btnGioca", Idle(app, "activity: MainActivity"));
+			Assert.Contains("btnGioca", app.Idle("activity: MainActivity"));
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
@@ -19,38 +18,29 @@ namespace EvtaNix.Tests
 	{
 		const string Mail = "gioco@example.com", Code = "ABCD1234XYZ987";
 
-		static string Idle(AppSession app, string text, int seconds = 10)
-		{
-			app.Until(text, seconds);
-			string s;
-			for (int i = 0; (s = app.Screen()).Contains("dialog: ProgressDialog") && i < 200; i++)
-				Thread.Sleep(50);
-			return s;
-		}
-
 		/// <summary>Play when logged out opens the login; registering from there ends on the confirm e-mail page; back to Home.</summary>
 		static void Register(AppSession app)
 		{
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			Assert.Contains("activity: LoginActivity", app.Run("tap btnGioca"));
 			app.Do("tap btnRegistrati\ntype registerNome Anna\ntype registerCognome Rossi\ntype registerMail " + Mail + "\ntype registerPassword segreto1\ntouch registerDataNascita\nselect spYear 80\ntap btnOK\ntap btnRegisterSend");
-			Idle(app, "checkboxPrivacy");
+			app.Idle("checkboxPrivacy");
 			app.Do("check checkboxPrivacy\ntap btnPrivacy");
-			Idle(app, "ConfermaEmailActivity");
+			app.Idle("ConfermaEmailActivity");
 			app.Run("back");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 		}
 
 		/// <summary>From Home through the points question, the code, the date 05.03.2020, the plays and the prize code to the summary.</summary>
 		static string ToSummary(AppSession app, int plays)
 		{
 			app.Run("tap btnGioca");
-			Idle(app, "btnSi");
+			app.Idle("btnSi");
 			app.Do("tap btnSi\ntype eCod1 " + Code.Substring(0, 4) + "\ntype eCod2 " + Code.Substring(4, 4) + "\ntype eCod3 " + Code.Substring(8, 3) + "\ntype eCod4 " + Code.Substring(11) + "\ntap btnAvanti");
 			app.Do("touch dataEdit\nselect spDay 4\nselect spMonth 2\nselect spYear 120\ntap btnOK\ntap controllo_data_next_button");
-			Idle(app, "eGiocate");
+			app.Idle("eGiocate");
 			app.Do("type eGiocate " + plays + "\ntap btnAvanti\ntype eCod1 PRZ12\ntap btnAvanti");
-			return Idle(app, "btnConferma");
+			return app.Idle("btnConferma");
 		}
 
 		static JsonElement Receipts(AppSession app)
@@ -75,10 +65,10 @@ namespace EvtaNix.Tests
 			Register(app);
 			// The stored profile says unverified: Play refreshes it and the server says verified.
 			app.Run("tap btnGioca");
-			Idle(app, "ConfermaPuntiActivity");
+			app.Idle("ConfermaPuntiActivity");
 			Assert.Contains("activity: ScaricaPuntiActivity", app.Run("tap btnNo"));
 			app.Run("tap btnHoCapito");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			var summary = ToSummary(app, 3);
 			Assert.Contains("lblCod \"*ABCD 1234/XYZ/987\"", summary);
 			Assert.Contains("lblData \"05.03.20\"", summary);
@@ -90,13 +80,13 @@ namespace EvtaNix.Tests
 			app.Run("tap btnAvanti");
 			Assert.Contains("dataEdit \"05.03.20\"", app.Screen());
 			app.Run("tap controllo_data_next_button");
-			Assert.Contains("eGiocate \"3\"", Idle(app, "GiocateActivity"));
+			Assert.Contains("eGiocate \"3\"", app.Idle("GiocateActivity"));
 			app.Run("tap btnAvanti");
 			Assert.Contains("eCod1 \"PRZ12\"", app.Screen());
 			app.Run("tap btnAvanti");
-			Idle(app, "btnConferma");
+			app.Idle("btnConferma");
 			app.Run("tap btnConferma");
-			Assert.Contains("rows=3", Idle(app, "Gioca! 1 di 3"));
+			Assert.Contains("rows=3", app.Idle("Gioca! 1 di 3"));
 			var receipt = Receipts(app)[0];
 			Assert.Equal(Code, receipt.GetProperty("codControllo").GetString());
 			Assert.Equal("2020-03-05", receipt.GetProperty("data").GetString());
@@ -110,9 +100,9 @@ namespace EvtaNix.Tests
 			Register(app);
 			// My plays gives the app a token, so it still reaches the server after the e-mail changes there.
 			app.Do("tap btnMenu\ntap btn_giocate");
-			Idle(app, "ListaScontriniActivity");
+			app.Idle("ListaScontriniActivity");
 			app.Run("back");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			using (var http = new HttpClient { BaseAddress = new Uri(app.Host + "/api/") })
 			{
 				var login = http.PostAsJsonAsync("auth/token", new { email = Mail, password = "segreto1", authProvider = "local" }).Result.Content.ReadAsStringAsync().Result;
@@ -120,7 +110,7 @@ namespace EvtaNix.Tests
 				http.PutAsJsonAsync("utenti", new { email = "nuova@example.com", nome = "Anna", cognome = "Rossi", dataNascita = "1980-12-14" }).Result.EnsureSuccessStatusCode();
 			}
 			app.Run("tap btnGioca");
-			Assert.Contains("lblDesc", Idle(app, "ConfermaEmailActivity"));
+			Assert.Contains("lblDesc", app.Idle("ConfermaEmailActivity"));
 		}
 
 		[Fact]
@@ -129,7 +119,7 @@ namespace EvtaNix.Tests
 			using var app = new AppSession();
 			Register(app);
 			app.Run("tap btnGioca");
-			Idle(app, "btnSi");
+			app.Idle("btnSi");
 			app.Run("tap btnSi");
 			Assert.Contains("\"Codice non valido.\"", app.Run("tap btnAvanti"));
 			app.Run("alert positive");
@@ -153,13 +143,13 @@ namespace EvtaNix.Tests
 			using var app = new AppSession();
 			Register(app);
 			app.Run("tap btnGioca");
-			Idle(app, "btnSi");
+			app.Idle("btnSi");
 			app.Do("tap btnSi\ntype eCod1 ABCD\ntype eCod2 1234\ntype eCod3 XYZ\ntype eCod4 987\ntap btnAvanti");
 			Assert.Contains("\"Compilare tutti i campi\"", app.Run("tap controllo_data_next_button"));
 			app.Do("alert positive\ntouch dataEdit\nselect spYear 199\ntap btnOK\ntap controllo_data_next_button");
-			Assert.Contains("\"Data dello scontrino non valida\"", Idle(app, "AlertDialog"));
+			Assert.Contains("\"Data dello scontrino non valida\"", app.Idle("AlertDialog"));
 			app.Do("alert positive\ntouch dataEdit\nselect spYear 120\ntap btnOK\ntap controllo_data_next_button");
-			Idle(app, "GiocateActivity");
+			app.Idle("GiocateActivity");
 			Assert.Contains("\"Codice non valido.\"", app.Run("tap btnAvanti"));
 			app.Do("alert positive\ntype eGiocate due");
 			Assert.Contains("\"Codice non valido.\"", app.Run("tap btnAvanti"));
@@ -170,9 +160,9 @@ namespace EvtaNix.Tests
 			app.Run("type eCod1 PRZ");
 			Assert.Contains("\"Il codice premio deve avere 4 o 5 caratteri.\"", app.Run("tap btnAvanti"));
 			app.Do("alert positive\ntype eCod1 PR-12\ntap btnAvanti");
-			Assert.Contains("\"Codice premio non valido\"", Idle(app, "AlertDialog"));
+			Assert.Contains("\"Codice premio non valido\"", app.Idle("AlertDialog"));
 			app.Do("alert positive\ntype eCod1 PRZ12\ntap btnAvanti");
-			Assert.Contains("lblGiocate \"2\"", Idle(app, "ConfermaActivity"));
+			Assert.Contains("lblGiocate \"2\"", app.Idle("ConfermaActivity"));
 		}
 
 		[Fact]
@@ -182,12 +172,12 @@ namespace EvtaNix.Tests
 			Register(app);
 			ToSummary(app, 1);
 			app.Run("tap btnConferma");
-			Idle(app, "Gioca! 1 di 1");
+			app.Idle("Gioca! 1 di 1");
 			app.Run("back");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			ToSummary(app, 1);
 			app.Run("tap btnConferma");
-			var screen = Idle(app, "AlertDialog");
+			var screen = app.Idle("AlertDialog");
 			Assert.Contains("\"Questo scontrino è già stato registrato\"", screen);
 			Assert.Contains("activity: ConfermaActivity", screen);
 			Assert.Single(Regex.Matches(app.Log.ToString(), @"\(409\)"));
@@ -200,26 +190,26 @@ namespace EvtaNix.Tests
 			Register(app);
 			ToSummary(app, 3);
 			app.Run("tap btnConferma");
-			var game = Idle(app, "Gioca! 1 di 3");
+			var game = app.Idle("Gioca! 1 di 3");
 			Assert.Contains("rows=3", game);
 			// Seed 2 draws a loss, then 50 € and 20 € wins; the active card is the last row.
 			Assert.True(game.IndexOf("btnGrattaSubito") > game.IndexOf("row 2"));
 			app.Run("tap btnGrattaSubito");
-			Assert.Contains("NON HAI VINTO", Idle(app, "Gioca! 2 di 3"));
+			Assert.Contains("NON HAI VINTO", app.Idle("Gioca! 2 di 3"));
 			// A short scratch leaves most of the area covered: the 5 s timer reveals it after the lift.
 			app.Do("drag imgGrattaVinci#1 500 346 540 346\nwait 2500");
 			Assert.DoesNotContain("EsitoActivity", app.Screen());
-			var win = Idle(app, "lblNomePremio");
+			var win = app.Idle("lblNomePremio");
 			Assert.Contains("lblNomePremio \" UNA CARTA REGALO DA \"", win);
 			Assert.Contains("lblValorePremio \" 50 € \"", win);
 			Assert.Contains("btnFine \"FINE\" disabled", win);
 			Assert.Contains("sound: Audio/Rhythm_in_Alabama.mp3", app.Log.ToString());
 			app.Do("wait 5000\ntap btnFine");
-			Idle(app, "Gioca! 3 di 3");
+			app.Idle("Gioca! 3 di 3");
 			app.Run("tap btnGrattaSubito");
-			Assert.Contains("\" 20 € \"", Idle(app, "lblNomePremio"));
+			Assert.Contains("\" 20 € \"", app.Idle("lblNomePremio"));
 			app.Do("wait 5000\ntap btnFine");
-			var end = Idle(app, "FineGiocateVincitaActivity");
+			var end = app.Idle("FineGiocateVincitaActivity");
 			Assert.Contains("lblNomePremio \"BUONO SPESA\"", end);
 			Assert.Contains("lblValorePremio \"20 €\"", end);
 			Assert.Contains("lblNomePremio \"CARTA REGALO\"", end);
@@ -228,7 +218,7 @@ namespace EvtaNix.Tests
 			Assert.Equal(3, receipt.GetProperty("giocateEffettuate").GetInt32());
 			Assert.True(receipt.GetProperty("vincite").GetBoolean());
 			app.Run("tap btnFine");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 		}
 
 		/// <summary>One stroke across the active card (1080 px wide; its 337 x 215 bitmap has the scratch area at x 50-286, y 68-147) without a lift.</summary>
@@ -267,19 +257,19 @@ namespace EvtaNix.Tests
 			Register(app);
 			ToSummary(app, 2);
 			app.Run("tap btnConferma");
-			Idle(app, "Gioca! 1 di 2");
+			app.Idle("Gioca! 1 di 2");
 			// One stroke leaves a quarter of the area covered: after the lift the 1 s timer reveals the loss.
 			app.Run("drag imgGrattaVinci#1 100 346 1000 346");
-			Idle(app, "Gioca! 2 di 2");
+			app.Idle("Gioca! 2 di 2");
 			Stroke(260);
 			Assert.Equal(0, Alpha(168, 81));
 			Assert.Equal(255, Alpha(168, 140));
 			Assert.Contains("Gioca! 2 di 2", app.Screen());
 			// Nothing is lifted, so no timer runs: only the 10% rule can reveal the second loss.
 			Stroke(410);
-			Assert.Contains("Non hai vinto", Idle(app, "FineGiocateActivity"), StringComparison.OrdinalIgnoreCase);
+			Assert.Contains("Non hai vinto", app.Idle("FineGiocateActivity"), StringComparison.OrdinalIgnoreCase);
 			app.Run("tap btnFine");
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 		}
 	}
 }

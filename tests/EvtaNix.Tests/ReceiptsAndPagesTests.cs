@@ -20,19 +20,10 @@ namespace EvtaNix.Tests
 	{
 		static readonly string Today = DateTime.Today.ToString("dd.MM.yy"), PlayedToday = "Giocato il " + DateTime.Today.ToString("dd/MM/yyyy");
 
-		/// <summary>Waits until the screen shows the text and no progress dialog.</summary>
-		static string Idle(AppSession app, string text)
-		{
-			app.Until(text);
-			for (var end = DateTime.UtcNow.AddSeconds(10); app.Screen().Contains("dialog: ProgressDialog"); Thread.Sleep(50))
-				Assert.True(DateTime.UtcNow < end, "still loading");
-			return app.Screen();
-		}
-
 		/// <summary>Registers Mario Rossi through the app's screens; ends on Home with the menu open.</summary>
 		static void Register(AppSession app)
 		{
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			app.Do(@"tap btnMenu
 				tap btn_login
 				tap btnRegistrati
@@ -47,7 +38,7 @@ namespace EvtaNix.Tests
 				until checkboxPrivacy
 				check checkboxPrivacy
 				tap btnPrivacy");
-			Idle(app, "text_email");
+			app.Idle("text_email");
 		}
 
 		/// <summary>From Home, enters receipt *CODE CD34/EF5/GH6 of today with the plays and prize code PR12, up to the summary.</summary>
@@ -57,14 +48,14 @@ namespace EvtaNix.Tests
 			if (recreateOnDate)
 				Assert.Contains("activity: DataScontrinoActivity", RecreateAfterProcessDeath(app));
 			app.Do($"touch dataEdit\ntap btnOK\ntap controllo_data_next_button\nuntil eGiocate\ntype eGiocate {plays}\ntap btnAvanti\nuntil eCod1\ntype eCod1 PR12\ntap btnAvanti");
-			Idle(app, "btnConferma");
+			app.Idle("btnConferma");
 		}
 
 		/// <summary>Confirms the summary and waits for the game's first card.</summary>
 		static string Confirm(AppSession app, int plays)
 		{
 			app.Run("tap btnConferma");
-			return Idle(app, "Gioca! 1 di " + plays);
+			return app.Idle("Gioca! 1 di " + plays);
 		}
 
 		/// <summary>Reveals the current card (a win: the seeded server's first draws) and closes the win dialog once Fine is enabled.</summary>
@@ -79,7 +70,7 @@ namespace EvtaNix.Tests
 		static string Details(AppSession app, int row)
 		{
 			app.Run("item android:list " + row);
-			return Idle(app, "DettagliScontrinoActivity");
+			return app.Idle("DettagliScontrinoActivity");
 		}
 
 		[Fact]
@@ -95,7 +86,7 @@ namespace EvtaNix.Tests
 			Receipt(app, "XY98", 2);
 			Confirm(app, 2);
 			app.Do("back\ntap btnMenu\ntap btn_giocate");
-			var list = Idle(app, "rows=2");
+			var list = app.Idle("rows=2");
 			Assert.Matches($"row 0\n.*\"\\*XY98 CD34/EF5/GH6\"\n.*\"{Today}\"\n.*\"2 GIOCATE\"\n.*\"0 EFFETTUATE\"\n.*statoScontrino image\n.*\"2 GIOCATE RIMASTE\"", list);
 			Assert.Matches($"row 1\n.*\"\\*AB12 CD34/EF5/GH6\"\n.*\"{Today}\"\n.*\"2 GIOCATE\"\n.*\"1 EFFETTUATE\"\n.*statoScontrino image\n.*\"1 GIOCATA RIMASTA\"", list);
 
@@ -109,11 +100,11 @@ namespace EvtaNix.Tests
 			Assert.DoesNotContain("lblHaiVinto", details);
 			app.Run("tap btnPlay");
 			// The game resumes at the card not played yet: the 10 € one, under the 20 € one already scratched.
-			Assert.Matches("lblEsito \"[^\"]*10 €\"\n *Button btnGrattaSubito", Idle(app, "Gioca! 2 di 2"));
+			Assert.Matches("lblEsito \"[^\"]*10 €\"\n *Button btnGrattaSubito", app.Idle("Gioca! 2 di 2"));
 			PlayWin(app);
-			Idle(app, "FineGiocateVincitaActivity");
+			app.Idle("FineGiocateVincitaActivity");
 			app.Do("tap btnFine\ntap btnMenu\ntap btn_giocate");
-			Idle(app, "rows=2");
+			app.Idle("rows=2");
 			details = Details(app, 1);
 			Assert.DoesNotContain("btnPlay", details);
 			Assert.Contains("lblValidazione \"Complimenti! Ritira i tuoi premi.\"", details);
@@ -130,7 +121,7 @@ namespace EvtaNix.Tests
 			Confirm(app, 2);
 			PlayWin(app);
 			app.Do("until Gioca! 2 di 2\nback\ntap btnMenu\ntap btn_giocate");
-			var list = Idle(app, "rows=1");
+			var list = app.Idle("rows=1");
 			Assert.Contains("statoScontrino image", list);
 			Assert.DoesNotContain("lblGiocateRimaste", list);
 			var details = Details(app, 0);
@@ -147,14 +138,14 @@ namespace EvtaNix.Tests
 		{
 			ConcorsoManager.TestoRegolamento = null;
 			using var app = new AppSession();
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			app.Do("tap btnMenu\ntap btn_regolamento");
-			var rules = Idle(app, "txtControllerHtml");
+			var rules = app.Idle("txtControllerHtml");
 			Assert.Contains("activity: RegolamentoActivity", rules);
 			Assert.Contains("WebView txtControllerHtml \"Regolamento del concorso", rules);
 			Assert.DoesNotContain("checkboxPrivacy", rules);
 			app.Run("tap btnContinue");
-			Assert.Contains("activity: MainActivity", Idle(app, "MainActivity"));
+			Assert.Contains("activity: MainActivity", app.Idle("MainActivity"));
 			// Offline, the next visit shows the text kept from the first.
 			app.Do("network off\ntap btnMenu\ntap btn_regolamento");
 			Assert.Contains("txtControllerHtml \"Regolamento del concorso", app.Screen());
@@ -165,7 +156,7 @@ namespace EvtaNix.Tests
 			app.Do("network on\nrecreate");
 			Assert.Contains("dialog: AlertDialog \"GrattApp\" \"Si è verificato un errore. Riprova più tardi.\"", app.Screen());
 			app.Run("alert positive");
-			Assert.Contains("activity: MainActivity", Idle(app, "MainActivity"));
+			Assert.Contains("activity: MainActivity", app.Idle("MainActivity"));
 		}
 
 		[Fact]
@@ -173,13 +164,13 @@ namespace EvtaNix.Tests
 		{
 			ConcorsoManager.TestoPrivacy = null;
 			using var app = new AppSession();
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			app.Do("tap btnMenu\ntap btn_privacy");
-			var privacy = Idle(app, "txtControllerHtml");
+			var privacy = app.Idle("txtControllerHtml");
 			Assert.Contains("WebView txtControllerHtml \"Informativa sulla privacy", privacy);
 			Assert.DoesNotContain("checkboxPrivacy", privacy);
 			app.Run("tap btnPrivacy");
-			Assert.Contains("activity: MainActivity", Idle(app, "MainActivity"));
+			Assert.Contains("activity: MainActivity", app.Idle("MainActivity"));
 		}
 
 		[Fact]
@@ -198,9 +189,9 @@ namespace EvtaNix.Tests
 				app.Do("alert positive\n" + fill);
 			}
 			app.Run("tap btnSend");
-			Assert.Contains("\"Messaggio inviato. Ti risponderemo al più presto.\"", Idle(app, "Messaggio inviato"));
+			Assert.Contains("\"Messaggio inviato. Ti risponderemo al più presto.\"", app.Idle("Messaggio inviato"));
 			app.Run("alert positive");
-			Assert.Contains("activity: MainActivity", Idle(app, "MainActivity"));
+			Assert.Contains("activity: MainActivity", app.Idle("MainActivity"));
 		}
 
 		/// <summary>Forgets the receipt, the links, the OS tag and the download URL once the activity is gone, as a process death would.</summary>
@@ -234,7 +225,7 @@ namespace EvtaNix.Tests
 			AndroidHost.Run(() => ConcorsoApp.Current.UnregisterActivityLifecycleCallbacks(death));
 			Assert.True(death.Fired);
 			Assert.Equal(kept, (ConcorsoManager.linkPrivacy, ConcorsoManager.linkRegolamento, ApplicationManagerBase.OS, ApplicationManagerBase.DownloadUrl));
-			return Idle(app, "activity:");
+			return app.Idle("activity:");
 		}
 
 		static string Views(string screen) => screen.Substring(screen.IndexOf('\n'));
@@ -253,7 +244,7 @@ namespace EvtaNix.Tests
 			Assert.Equal(Views(game), Views(RecreateAfterProcessDeath(app)));
 			PlayWin(app);
 			app.Do("until Gioca! 2 di 2\nback\ntap btnMenu\ntap btn_giocate");
-			Idle(app, "rows=1");
+			app.Idle("rows=1");
 			var details = Details(app, 0);
 			Assert.Contains("btnPlay", details);
 			Assert.Equal(Views(details), Views(RecreateAfterProcessDeath(app)));
@@ -264,7 +255,7 @@ namespace EvtaNix.Tests
 		public void TheSavedBundleCarriesEveryFieldOfTheReceiptAndItsPlays()
 		{
 			using var app = new AppSession();
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			var play = new InfoEstrazione { id = 7, data = "2017-02-22 18:05:00", vincita = true, giocata = true, premio = "Buono spesa", premioDescrizioneGiocata = "un buono spesa da", premioValore = 20, premioRitiroImmediato = true, link1 = "l1", link2 = "l2" };
 			var receipt = new TScontrino { id = 3, data = "2017-02-22", dataPrimaGiocata = "2017-02-22 18:05:00", codControllo = "AB12CD34EF5GH6", codPremio = "PR12", codDispositivo = "dev", giocateTotali = 2, giocateEffettuate = 1, vincite = true, giocabile = true, premiValidati = TValidazioneScontrino.Errore, giocate = new List<InfoEstrazione> { play, new InfoEstrazione { id = 8 } } };
 			string Json(object o) => Newtonsoft.Json.JsonConvert.SerializeObject(o);
@@ -328,7 +319,7 @@ namespace EvtaNix.Tests
 		public void SimulatedRepliesAreFilledAndHandedToTheDelegateAndLoginNeedsTheSimulatedRegistration()
 		{
 			using var app = new AppSession();
-			Idle(app, "MainActivity");
+			app.Idle("MainActivity");
 			var replies = new Replies();
 			var manager = ApplicationManagerBase.Instance;
 			AndroidHost.Run(() =>
