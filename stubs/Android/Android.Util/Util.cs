@@ -62,7 +62,7 @@ namespace Android.Util
 			return f == null ? -1 : (int)f.GetValue(null);
 		}
 
-				/// <summary>"@string/x" read through the context's resources, or the literal text.</summary>
+		/// <summary>"@string/x" read through the context's resources, or the literal text.</summary>
 		public string Text(string name)
 		{
 			var v = Get(name);

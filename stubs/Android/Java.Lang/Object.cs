@@ -4,20 +4,20 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-    public class Object : IJavaObject, IDisposable
-    {
-        public Object() { }
-        public Object(IntPtr handle, JniHandleOwnership transfer) { Handle = handle; }
+	public class Object : IJavaObject, IDisposable
+	{
+		public Object() { }
+		public Object(IntPtr handle, JniHandleOwnership transfer) { Handle = handle; }
 
-        public IntPtr Handle { get; protected set; }
+		public IntPtr Handle { get; protected set; }
 
-        public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
-        protected virtual void Dispose(bool disposing) { }
-    }
+		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
+		protected virtual void Dispose(bool disposing) { }
+	}
 }
 
 namespace Android.Runtime
 {
-    public interface IJavaObject { IntPtr Handle { get; } }
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+	public interface IJavaObject { IntPtr Handle { get; } }
+	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
 }
