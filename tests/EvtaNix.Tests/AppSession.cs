@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using EvtaNix.Libs.Portable;
 using Launcher;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -38,7 +39,8 @@ namespace EvtaNix.Tests
 		public string Run(string command)
 		{
 			var output = shell.Run(command);
-			Assert.False(output.StartsWith("error:") || output.Contains("\nerror:") || output.Contains("uncaught:"), command + "\n" + output);
+			if (output.StartsWith("error:") || output.Contains("\nerror:") || output.Contains("uncaught:"))
+				Assert.Fail(command + "\n" + output + shell.Run("screen"));
 			return output;
 		}
 
@@ -70,8 +72,10 @@ namespace EvtaNix.Tests
 			return output;
 		}
 
+		/// <summary>Lets the app's request and its retries end first: left running, they would cancel the next session's requests (the app keeps one web client).</summary>
 		public void Dispose()
 		{
+			for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && (Screen().Contains("dialog: ProgressDialog") || WebServerManager.webClient?.IsBusy == true); Thread.Sleep(50)) { }
 			server.StopAsync().GetAwaiter().GetResult();
 		}
 	}

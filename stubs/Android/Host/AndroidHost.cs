@@ -151,7 +151,11 @@ namespace Android.Runtime
 			}
 			if (snapshot.Class == null)
 				throw new InvalidOperationException("No Activity found to handle the intent");
-			Looper.MainLooper.Post(() => Launch(snapshot), 0);
+			var root = from;
+			while (root is ContextWrapper w && w.BaseContext != null)
+				root = w.BaseContext;
+			// A context of an app that a new start replaced (its process is gone) starts nothing.
+			Looper.MainLooper.Post(() => { if (root == App) Launch(snapshot); }, 0);
 		}
 
 		static Activity Create(Type type, Intent intent)
