@@ -120,6 +120,7 @@ namespace Launcher
 				case "network": HostEnvironment.NetworkAvailable = parts[1] == "on"; break;
 				case "facebook": Xamarin.Facebook.FacebookHost.SetAccount(parts[1], parts[2], parts[3], parts.Length > 4 ? parts[4] : null); break;
 				case "gallery": Plugin.Media.CrossMedia.GalleryPath = parts.Length > 1 ? Path.GetFullPath(Rest(1)) : null; break;
+				case "camera": Plugin.Media.CrossMedia.CameraPath = parts.Length > 1 ? Path.GetFullPath(Rest(1)) : null; break;
 				case "wait": Thread.Sleep(int.Parse(parts[1])); AndroidHost.WaitIdle(); break;
 				case "until": Until(parts); break;
 				default: throw new CommandException("unknown command " + parts[0]);

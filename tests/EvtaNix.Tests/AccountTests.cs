@@ -273,13 +273,15 @@ namespace EvtaNix.Tests
 		}
 
 		[Fact]
-		public void ProfilePicture_PickedCroppedUploadedShownInTheMenuThenDeleted()
+		public void ProfilePicture_PickedCroppedUploadedShownInTheMenuThenDeletedThenTaken()
 		{
 			using var app = new AppSession();
 			Seed(app, "mario.rossi@example.com");
 			LogIn(app, "mario.rossi@example.com");
 			var file = ApplicationManagerBase.GetImgProfileFullPath();
-			app.Do("tap btn_settings\ntap btnEditProfile\ngallery\ntap btnTakePicture\ntap dialogCerca_Button");
+			app.Do("tap btn_settings\ntap btnEditProfile\ngallery\ncamera\ntap btnTakePicture");
+			Assert.Contains("dialogScatta_Button \"Scatta una foto\" disabled", app.Screen());
+			app.Do("tap dialogCerca_Button");
 			Assert.DoesNotContain("CropImageDialog", app.Screen());
 			app.Do($"gallery {Png()}\ntap btnTakePicture\ntap dialogCerca_Button\ntap btnCrop");
 			Idle(app, "EditProfileActivity");
@@ -294,6 +296,11 @@ namespace EvtaNix.Tests
 			Idle(app, "EditProfileActivity");
 			Assert.False(File.Exists(file));
 			Assert.Equal("", (string)Token(app, "mario.rossi@example.com")["img"]);
+			app.Do($"camera {Png()}\ntap btnTakePicture\ntap dialogScatta_Button\ntap btnCrop\ncamera");
+			Idle(app, "EditProfileActivity");
+			using (var taken = BitmapFactory.DecodeFile(file))
+				Assert.Equal((256, 256), (taken.Width, taken.Height));
+			Assert.EndsWith((string)Token(app, "mario.rossi@example.com")["img"], ApplicationManagerBase.ImgProfileServerName);
 		}
 
 		[Fact]

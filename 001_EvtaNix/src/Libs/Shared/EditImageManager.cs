@@ -76,10 +76,6 @@ namespace EvtaNix.Libs.Shared {
         /// </summary>
         public async Task TakePhoto() {
             try {
-                if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported) {
-                    editImage.PluginError();
-                    return;
-                }
                 CropFile(await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions { Directory = "Concorso", Name = "imgProfile_camera.jpg" }));
             } catch (Exception err) {
                 Insights.Report(err);
