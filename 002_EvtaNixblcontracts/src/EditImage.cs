@@ -5,11 +5,10 @@ using System.Threading.Tasks;
 namespace EvtaNix.bl.contracts
 {
 	/// <summary>
-	/// What the user chose in the profile picture dialog; None when it was cancelled.
+	/// What the user chose in the profile picture dialog.
 	/// </summary>
 	public enum EditImageChoise
 	{
-		None,
 		Camera,
 		Library,
 		DeleteProfilePicture

@@ -1,4 +1,4 @@
-// The launcher's entry point: starts the app, then runs one typed command per line from standard input.
+// Stand-in for the device a person holds (the launcher's entry point): starts the app on the stand-in Android, then runs one typed command per line from standard input.
 using System;
 
 namespace Launcher

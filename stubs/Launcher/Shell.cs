@@ -1,4 +1,4 @@
-// The host's part (DESIGN 4.9): runs the app on the stand-in Android, prints what a person would see and plays typed taps.
+// The launcher's shell: runs the app on the stand-in Android, prints what a person would see and plays typed taps.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

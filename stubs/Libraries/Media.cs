@@ -72,8 +72,6 @@ namespace Plugin.Media.Abstractions
 
 		public string Path { get; }
 
-		public Stream GetStream() => File.OpenRead(Path);
-
 		public void Dispose()
 		{
 		}

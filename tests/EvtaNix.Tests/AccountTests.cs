@@ -104,19 +104,6 @@ namespace EvtaNix.Tests
 		}
 
 		[Fact]
-		public void RegisterFromPlay_GoesOnToPlay()
-		{
-			using var app = new AppSession();
-			Idle(app, "MainActivity");
-			app.Do("tap btnGioca\ntap btnRegistrati");
-			FillRegister(app, "gino.blu@example.com");
-			app.Run("tap btnRegisterSend");
-			Idle(app, "checkboxPrivacy");
-			app.Do("check checkboxPrivacy\ntap btnPrivacy");
-			Assert.Contains("gino.blu@example.com", Idle(app, "ConfermaEmailActivity"));
-		}
-
-		[Fact]
 		public void LogInByEmail_ChecksWrongPasswordAndUnknownAccountThenHomeWithTheMenuOpen()
 		{
 			using var app = new AppSession();

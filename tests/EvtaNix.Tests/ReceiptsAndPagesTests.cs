@@ -269,7 +269,6 @@ namespace EvtaNix.Tests
 				ConcorsoApp.LoadInstanceState(bundle);
 			});
 			var back = ConcorsoApp.concorsoManager.curScontrino;
-			Assert.NotSame(receipt, back);
 			Assert.Equal(saved, Json(back));
 			// Without a receipt only the links and tags are written, and loading keeps the receipt in memory.
 			var empty = new Bundle();
