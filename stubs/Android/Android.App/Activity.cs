@@ -28,15 +28,12 @@ namespace Android.App
 
 	public enum Result
 	{
-		Canceled = 0,
-		Ok = -1
 	}
 
 	public class Application : ContextWrapper
 	{
 		internal readonly List<IActivityLifecycleCallbacks> Callbacks = new List<IActivityLifecycleCallbacks>();
 
-		public Application() : base(null) { }
 		public Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public static Context Context => AndroidHost.App;

@@ -153,14 +153,10 @@ namespace Android.App
 		}
 	}
 
-	public class DatePickerDialog : AlertDialog
+	public class DatePickerDialog
 	{
-		public DatePickerDialog(Context context) : base(context) { }
-
 		public class DateSetEventArgs : EventArgs
 		{
-			public DateSetEventArgs(DateTime date) { Date = date; }
-
 			public DateTime Date { get; }
 		}
 	}

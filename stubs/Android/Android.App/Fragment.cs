@@ -13,7 +13,6 @@ namespace Android.App
 	public class Fragment : FragmentBase
 	{
 		public Activity Activity => HostActivity;
-		public FragmentManager FragmentManager => Manager as FragmentManager;
 	}
 
 	public class DialogFragment : Fragment

@@ -8,16 +8,12 @@ namespace Android.Content.PM
 {
 	public enum ScreenOrientation
 	{
-		Unspecified = -1,
-		Landscape = 0,
 		Portrait = 1
 	}
 
 	[Flags]
 	public enum PackageInfoFlags
 	{
-		Activities = 1,
-		MetaData = 128
 	}
 
 	public class PackageInfo : Java.Lang.Object

@@ -74,8 +74,6 @@ namespace Android.Content.Res
 
 		static string PathOf(string fileName) => HostEnvironment.AppFile("Assets/" + fileName);
 
-		public Stream Open(string fileName) => File.OpenRead(PathOf(fileName));
-
 		public AssetFileDescriptor OpenFd(string fileName) => new AssetFileDescriptor(fileName, new FileInfo(PathOf(fileName)).Length);
 	}
 

@@ -10,13 +10,6 @@ namespace Android.Graphics
 			this.argb = argb;
 		}
 
-		public byte A => (byte)(argb >> 24);
-		public byte R => (byte)(argb >> 16);
-		public byte G => (byte)(argb >> 8);
-		public byte B => (byte)argb;
-
-		public int ToArgb() => argb;
-
 		public static Color Argb(int alpha, int red, int green, int blue) => new Color((alpha & 255) << 24 | (red & 255) << 16 | (green & 255) << 8 | (blue & 255));
 
 		public static Color Transparent => new Color(0);
@@ -30,9 +23,7 @@ namespace Android.Graphics
 
 	public enum TypefaceStyle
 	{
-		Normal = 0,
 		Bold = 1,
-		Italic = 2,
-		BoldItalic = 3
+		Italic = 2
 	}
 }

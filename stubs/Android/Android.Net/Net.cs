@@ -21,7 +21,6 @@ namespace Android.Net
 
 	public class NetworkInfo : Java.Lang.Object
 	{
-		public bool IsConnected => true;
 		public bool IsConnectedOrConnecting => true;
 	}
 }

@@ -92,22 +92,6 @@ namespace Android.OS
 			public LooperContext(Looper looper) { this.looper = looper; }
 
 			public override void Post(SendOrPostCallback d, object state) => looper.Post(() => d(state), 0);
-
-			public override void Send(SendOrPostCallback d, object state)
-			{
-				if (looper.IsCurrentThread)
-				{
-					d(state);
-					return;
-				}
-				using (var done = new ManualResetEventSlim())
-				{
-					looper.Post(() => { try { d(state); } finally { done.Set(); } }, 0);
-					done.Wait();
-				}
-			}
-
-			public override SynchronizationContext CreateCopy() => this;
 		}
 	}
 

@@ -7,7 +7,6 @@ namespace Android.Support.Design.Widget
 {
 	public class TextInputEditText : EditText
 	{
-		public TextInputEditText(Context context) : base(context) { }
 		public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }

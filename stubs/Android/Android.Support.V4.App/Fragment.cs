@@ -70,8 +70,6 @@ namespace Android.Support.V4.App
 	{
 		public DialogFragment() { ShowsDialogInternal = true; }
 
-		public Android.App.Dialog Dialog => DialogInternal;
-
 		public bool Cancelable
 		{
 			get => CancelableInternal;

@@ -8,8 +8,6 @@ namespace Android.Support.V7.App
 	{
 		public ActionBar SupportActionBar { get; private set; }
 
-		public Intent SupportParentActivityIntent => ParentActivityIntent;
-
 		public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) { SupportActionBar = new ActionBar(); }
 
 		public void SupportNavigateUpTo(Intent upIntent) => NavigateUpTo(upIntent);

@@ -7,7 +7,6 @@ namespace Android.Support.V7.Widget
 {
 	public class Toolbar : ViewGroup
 	{
-		public Toolbar(Context context) : base(context) { }
 		public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Android.Text
 {
-	public enum SpanTypes { ExclusiveExclusive = 33, ExclusiveInclusive = 34, InclusiveExclusive = 17, InclusiveInclusive = 18 }
+	public enum SpanTypes { ExclusiveExclusive = 33, ExclusiveInclusive = 34 }
 
 	public class TextChangedEventArgs : EventArgs
 	{
@@ -32,8 +32,6 @@ namespace Android.Text
 
 		public SpannableString(string source) { text = source ?? ""; }
 
-		public int Length() => text.Length;
-		public char CharAt(int index) => text[index];
 		public override string ToString() => text;
 
 		public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) { }

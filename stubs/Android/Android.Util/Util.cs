@@ -15,15 +15,11 @@ namespace Android.Util
 {
 	public interface IAttributeSet
 	{
-		int AttributeCount { get; }
-		string GetAttributeValue(string @namespace, string name);
 	}
 
 	public class DisplayMetrics : Java.Lang.Object
 	{
 		public float Density { get; set; } = HostEnvironment.Density;
-		public int WidthPixels { get; set; } = HostEnvironment.DisplayWidth;
-		public int HeightPixels { get; set; } = HostEnvironment.DisplayHeight;
 	}
 
 	/// <summary>The attributes of one layout element, read by the views the inflater builds.</summary>
@@ -38,7 +34,6 @@ namespace Android.Util
 			this.context = context;
 		}
 
-		public int AttributeCount => attrs.Length;
 		public string GetAttributeValue(string @namespace, string name) =>
 			attrs.FirstOrDefault(a => a.Name.LocalName == name && (@namespace == null || a.Name.NamespaceName == @namespace))?.Value;
 

@@ -7,11 +7,9 @@ namespace Android.Views.Animations
 
 	public class RotateAnimation : Animation
 	{
-		public RotateAnimation(float fromDegrees, float toDegrees) { }
 	}
 
 	public class TranslateAnimation : Animation
 	{
-		public TranslateAnimation(float fromXDelta, float toXDelta, float fromYDelta, float toYDelta) { }
 	}
 }

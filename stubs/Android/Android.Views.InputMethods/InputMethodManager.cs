@@ -3,7 +3,7 @@ using Android.OS;
 
 namespace Android.Views.InputMethods
 {
-	public enum ImeAction { ImeNull = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6, Previous = 7 }
+	public enum ImeAction { Done = 6 }
 
 	public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
 

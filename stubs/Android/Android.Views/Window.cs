@@ -14,8 +14,8 @@ namespace Android.Views
 	[Flags]
 	public enum SoftInput
 	{
-		StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5,
-		AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48
+		StateAlwaysHidden = 3, StateVisible = 4,
+		AdjustResize = 16, AdjustPan = 32
 	}
 
 	public sealed class MotionEvent : Java.Lang.Object
@@ -31,8 +31,6 @@ namespace Android.Views
 
 		public float GetX() => x;
 		public float GetY() => y;
-
-		public void Recycle() { }
 	}
 
 	/// <summary>Applies each end value at once; the end action runs on the looper unless Cancel came first.</summary>

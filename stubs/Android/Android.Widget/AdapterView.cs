@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace Android.Widget
 {
-	public enum ChoiceMode { None = 0, Single = 1, Multiple = 2, MultipleModal = 3 }
+	public enum ChoiceMode { None = 0, Single = 1 }
 
 	public interface IAdapter : Android.Runtime.IJavaObject, IDisposable
 	{
@@ -54,18 +54,6 @@ namespace Android.Widget
 
 		public T GetItem(int position) => items[position];
 		public override long GetItemId(int position) => position;
-
-		public void Add(T item)
-		{
-			items.Add(item);
-			NotifyDataSetChanged();
-		}
-
-		public void Clear()
-		{
-			items.Clear();
-			NotifyDataSetChanged();
-		}
 
 		public void SetDropDownViewResource(int resource) { }
 
@@ -226,7 +214,6 @@ namespace Android.Widget
 
 	public class Spinner : AdapterView
 	{
-		public Spinner(Context context) : base(context) { }
 		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public ISpinnerAdapter Adapter { get => (ISpinnerAdapter)RawAdapter; set => RawAdapter = value; }

@@ -16,13 +16,11 @@ namespace Android.Widget
 
 	public class LinearLayout : ViewGroup
 	{
-		public LinearLayout(Context context) : base(context) { }
 		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class RelativeLayout : ViewGroup
 	{
-		public RelativeLayout(Context context) : base(context) { }
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
@@ -43,7 +41,6 @@ namespace Android.Widget
 
 	public class ProgressBar : View
 	{
-		public ProgressBar(Context context) : base(context) { }
 		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
@@ -81,7 +78,6 @@ namespace Android.Widget
 
 	public class ImageButton : ImageView
 	{
-		public ImageButton(Context context) : base(context) { }
 		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		internal override bool ClickableByDefault => true;

@@ -19,7 +19,6 @@ namespace Android.Widget
 
 		public TextView(Context context) : base(context) { }
 		public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
 		internal override void Read(XmlAttributeSet a)
 		{
@@ -90,7 +89,6 @@ namespace Android.Widget
 
 	public class EditText : TextView
 	{
-		public EditText(Context context) : base(context) { }
 		public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		internal override bool Editable => true;
@@ -108,7 +106,6 @@ namespace Android.Widget
 	{
 		bool isChecked;
 
-		protected CompoundButton(Context context) : base(context) { }
 		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		internal override void Read(XmlAttributeSet a)
@@ -149,7 +146,6 @@ namespace Android.Widget
 
 	public class CheckBox : CompoundButton
 	{
-		public CheckBox(Context context) : base(context) { }
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }

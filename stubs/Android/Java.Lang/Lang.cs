@@ -19,20 +19,16 @@ namespace Java.Lang
 
 	public interface ICharSequence
 	{
-		int Length();
-		char CharAt(int index);
 	}
 
 	public class Throwable : System.Exception
 	{
-		public Throwable() { }
 		public Throwable(string message) : base(message) { }
 		public Throwable(string message, System.Exception cause) : base(message, cause) { }
 	}
 
 	public class Exception : Throwable
 	{
-		public Exception() { }
 		public Exception(string message) : base(message) { }
 		public Exception(string message, System.Exception cause) : base(message, cause) { }
 	}

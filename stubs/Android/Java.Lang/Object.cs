@@ -18,6 +18,6 @@ namespace Java.Lang
 
 namespace Android.Runtime
 {
-	public interface IJavaObject { IntPtr Handle { get; } }
-	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+	public interface IJavaObject { }
+	public enum JniHandleOwnership { DoNotTransfer = 0 }
 }

@@ -37,8 +37,6 @@ namespace Java.Util.Concurrent
 
 		public FutureTask(ICallable callable) { this.callable = callable; }
 
-		public bool IsDone => done.IsSet;
-
 		public void Run()
 		{
 			if (done.IsSet)

@@ -1,5 +1,4 @@
 // Stand-in for Org.Json.JSONObject (Mono.Android): name/value pairs on System.Text.Json; GetString throws JSONException for a missing name.
-using System;
 using System.Text.Json.Nodes;
 
 namespace Org.Json
@@ -11,18 +10,6 @@ namespace Org.Json
 		public JSONObject()
 		{
 			values = new JsonObject();
-		}
-
-		public JSONObject(string json)
-		{
-			try
-			{
-				values = JsonNode.Parse(json).AsObject();
-			}
-			catch (Exception e)
-			{
-				throw new JSONException(e.Message);
-			}
 		}
 
 		public JSONObject Put(string name, string value)
