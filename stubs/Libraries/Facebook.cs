@@ -74,6 +74,7 @@ namespace Xamarin.Facebook
 		}
 	}
 
+	/// <summary>Tracks from its creation until StopTracking; disposing it does not stop it.</summary>
 	public abstract class ProfileTracker : Java.Lang.Object
 	{
 		internal static readonly List<ProfileTracker> Tracking = new List<ProfileTracker>();
@@ -103,12 +104,6 @@ namespace Xamarin.Facebook
 		}
 
 		protected abstract void OnCurrentProfileChanged(Profile oldProfile, Profile currentProfile);
-
-		protected override void Dispose(bool disposing)
-		{
-			StopTracking();
-			base.Dispose(disposing);
-		}
 	}
 
 	public interface IFacebookCallback : IJavaObject, IDisposable

@@ -176,7 +176,9 @@ namespace EvtaNix.Tests
 			{
 				data = app.DataDirectory;
 				Idle(app, "MainActivity");
-				app.Do("tap btnMenu\ntap btn_login\nfacebook 1003 Paolo Gialli paolo@example.com\ntap btnFacebook");
+				app.Do("tap btnMenu\ntap btn_login\ntap btnRegistrati\nfacebook 1003 Paolo Gialli paolo@example.com");
+				// Tapped twice before the profile comes: the first tracker is stopped, the second goes on.
+				AndroidHost.Run(() => { Find("registerFacebook").PerformClick(); Find("registerFacebook").PerformClick(); });
 				var extra = Idle(app, "ExtraRegActivity");
 				Assert.Contains("extraregBirthday", extra);
 				Assert.DoesNotContain("extraregMail", extra);

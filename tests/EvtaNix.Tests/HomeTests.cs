@@ -5,6 +5,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Android.Runtime;
+using EvtaNix.bl;
 using EvtaNix.Libs.Shared;
 using Launcher;
 using Xunit;
@@ -38,6 +39,14 @@ namespace EvtaNix.Tests
 			Assert.Equal(app.Host + "/privacy", ConcorsoManager.linkPrivacy);
 			Assert.Equal(app.Host + "/regolamento", ConcorsoManager.linkRegolamento);
 			Assert.Equal("https://example.com/grattapp.apk", ApplicationManagerBase.DownloadUrl);
+			// A request replaces the one still running; the replaced one's end leaves the new one to finish.
+			var replies = new ReceiptsAndPagesTests.Replies();
+			AndroidHost.Run(() =>
+			{
+				ApplicationManagerBase.ServiceRequest(replies);
+				ApplicationManagerBase.ServiceRequest(replies);
+			});
+			Assert.IsType<WSService>(Assert.Single(replies.Wait(1)).reply);
 		}
 
 		[Fact]

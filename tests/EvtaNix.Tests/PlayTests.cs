@@ -8,6 +8,7 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
+using Android.Widget;
 using EvtaNix.Zensarel.Concorso.Droid;
 using Xunit;
 
@@ -196,6 +197,15 @@ namespace EvtaNix.Tests
 			Assert.True(game.IndexOf("btnGrattaSubito") > game.IndexOf("row 2"));
 			app.Run("tap btnGrattaSubito");
 			Assert.Contains("NON HAI VINTO", app.Idle("Gioca! 2 di 3"));
+			// The result is centred on its card's scratch area (bitmap y 68-147, 1080/337 px a pixel): 344 px down.
+			float centre = 0;
+			AndroidHost.Run(() =>
+			{
+				var row = AndroidHost.CurrentActivity.FindViewById<ViewGroup>(Resource.Id.listView).GetChildAt(2);
+				var label = row.FindViewById<TextView>(Resource.Id.lblEsito);
+				centre = label.GetY() + label.MeasuredHeight / 2f - row.FindViewById<View>(Resource.Id.imgGrattaVinci).GetY();
+			});
+			Assert.InRange(centre, 340, 348);
 			// A short scratch leaves most of the area covered: the 5 s timer reveals it after the lift.
 			app.Do("drag imgGrattaVinci#1 500 346 540 346\nwait 2500");
 			Assert.DoesNotContain("EsitoActivity", app.Screen());

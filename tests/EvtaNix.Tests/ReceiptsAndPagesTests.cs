@@ -284,12 +284,12 @@ namespace EvtaNix.Tests
 		}
 
 		/// <summary>Registers a delegate in the managers' shared slot, as every request method does.</summary>
-		sealed class Slot : ApplicationManagerBase
+		internal sealed class Slot : ApplicationManagerBase
 		{
 			public static void Register(IWSDelegate d) => WSDelegate = d;
 		}
 
-		sealed class Replies : IWSDelegate
+		internal sealed class Replies : IWSDelegate
 		{
 			public readonly List<(bool ok, IWSInfoEntity reply)> All = new List<(bool, IWSInfoEntity)>();
 			public void ResponseSuccess(IWSInfoEntity response, bool hideLoader = true) { lock (All) All.Add((true, response)); }

@@ -157,7 +157,10 @@ namespace EvtaNix.Utils
                 float rndSize = Convert.ToSingle(spawnSizeRange.Min + (spawnSizeRange.Max - spawnSizeRange.Min) * rnd.NextDouble());
 
                 ISpawnObject spawn = await GetNewSpan(rndPos, rndSize);
-                if (spawn != null)
+                // Disposed meanwhile: the new spawn is released instead of started.
+                if (spawn != null && spawnList == null)
+                    spawn.DisposeEx();
+                else if (spawn != null)
                 {
                     spawnList.Add(spawn);
                     spawn.Start();

@@ -18,6 +18,7 @@ namespace Android.Support.V4.App
 	{
 		public FragmentActivity Activity => HostActivity as FragmentActivity;
 		public FragmentManager FragmentManager => Manager as FragmentManager;
+		public FragmentManager ChildFragmentManager => ChildManager(() => new FragmentManager(this));
 	}
 
 	public class ListFragment : Fragment
@@ -90,6 +91,7 @@ namespace Android.Support.V4.App
 	public class FragmentManager : FragmentManagerBase
 	{
 		internal FragmentManager(Android.App.Activity host) : base(host) { }
+		internal FragmentManager(Fragment parent) : base(parent) { }
 
 		public Fragment FindFragmentById(int id) => FindById(id) as Fragment;
 		public Fragment FindFragmentByTag(string tag) => FindByTag(tag) as Fragment;

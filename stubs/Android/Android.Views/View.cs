@@ -10,7 +10,7 @@ namespace Android.Views
 {
 	public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 	public enum TextAlignment { Center = 4 }
-	public enum MeasureSpecMode { Exactly = 1073741824 }
+	public enum MeasureSpecMode { Unspecified = 0, Exactly = 1073741824 }
 	public enum FocusSearchDirection { Down = 130 }
 	public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
 
@@ -188,7 +188,7 @@ namespace Android.Views
 		int Size(int spec, int param, bool width)
 		{
 			int size = MeasureSpec.GetSize(spec);
-			if (MeasureSpec.GetMode(spec) == MeasureSpecMode.Exactly && size < 0x1000000)
+			if (MeasureSpec.GetMode(spec) == MeasureSpecMode.Exactly)
 				return size;
 			int s = param >= 0 ? param : param == ViewGroup.LayoutParams.MatchParent ? (width ? HostEnvironment.DisplayWidth : HostEnvironment.DisplayHeight) : ContentSize(width);
 			return width ? Math.Min(Math.Max(s, minWidth), maxWidth) : s;

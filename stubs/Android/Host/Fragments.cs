@@ -13,7 +13,7 @@ namespace Android.Runtime
 	public abstract class FragmentBase : Java.Lang.Object
 	{
 		internal const int CreatedState = 1, ActivityCreatedState = 2, StartedState = 3, ResumedState = 4;
-		internal FragmentManagerBase Manager;
+		internal FragmentManagerBase Manager, Children;
 		internal int ContainerId, State;
 		internal string FragmentTag;
 		internal Bundle Saved;
@@ -54,8 +54,20 @@ namespace Android.Runtime
 				Manager?.Detach(this);
 		}
 
+		/// <summary>The child manager, made on first use and then moved with this fragment (its fragments' states are not saved).</summary>
+		internal T ChildManager<T>(Func<T> create) where T : FragmentManagerBase
+		{
+			if (Children == null)
+			{
+				Children = create();
+				Children.Dispatch(State);
+			}
+			return (T)Children;
+		}
+
 		internal void MoveTo(int target)
 		{
+			Children?.Dispatch(Math.Min(State, target));
 			while (State < target)
 				switch (++State)
 				{
@@ -72,6 +84,7 @@ namespace Android.Runtime
 					case ActivityCreatedState: DestroyView(); break;
 					case CreatedState: OnDestroy(); break;
 				}
+			Children?.Dispatch(State);
 		}
 
 		void CreateView()
@@ -90,7 +103,7 @@ namespace Android.Runtime
 			}
 			else
 			{
-				container = ContainerId == 0 ? null : Manager.Host.FindViewById<ViewGroup>(ContainerId);
+				container = ContainerId == 0 ? null : Manager.Parent == null ? Manager.Host.FindViewById<ViewGroup>(ContainerId) : Manager.Parent.View?.FindViewById<ViewGroup>(ContainerId);
 				if (ContainerId != 0 && container == null)
 					throw new InvalidOperationException("No view found for id " + HostEnvironment.ResourceName(ContainerId)?.Name + " for fragment " + GetType().Name);
 				View = OnCreateView(inflater, container, Saved);
@@ -124,6 +137,7 @@ namespace Android.Runtime
 	public abstract class FragmentManagerBase : Java.Lang.Object
 	{
 		internal readonly Activity Host;
+		internal readonly FragmentBase Parent;
 		internal readonly List<FragmentBase> Added = new List<FragmentBase>();
 		readonly List<Action> pending = new List<Action>();
 		int state;
@@ -141,6 +155,12 @@ namespace Android.Runtime
 		{
 			Host = host;
 			host.Managers.Add(this);
+		}
+
+		internal FragmentManagerBase(FragmentBase parent)
+		{
+			Host = parent.HostActivity;
+			Parent = parent;
 		}
 
 		string Key => "android:fragments:" + GetType().FullName;

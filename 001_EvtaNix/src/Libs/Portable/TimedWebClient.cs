@@ -71,6 +71,10 @@ namespace EvtaNix.Libs.Portable
 
         private void StartTimeoutTimer()
         {
+            // The timer of an earlier request on this client is stopped, so it cannot act on this one.
+            if (timerState.timeoutTimer != null)
+                timerState.timeoutTimer.Dispose();
+
             TimerCallback tcb = CheckStatus;
             // Period -1 makes the timer fire only once, Timeout ms from now.
             Timer t = new Timer(tcb, timerState, Timeout, -1);

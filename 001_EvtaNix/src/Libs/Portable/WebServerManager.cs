@@ -68,10 +68,11 @@ namespace EvtaNix.Libs.Portable
 
         /// <summary>
         /// Destruye cualquier item creada de TimedWebClient.
+        /// Given the client of a finished request, it does nothing once a newer request has replaced it.
         /// </summary>
-        private static void DisposeWebClient()
+        private static void DisposeWebClient(TimedWebClient client = null)
         {
-            if (webClient != null)
+            if (webClient != null && (client == null || client == webClient))
             {
                 // The timeout timer is stopped first so it cannot act on a client that is being
                 // disposed.
@@ -116,11 +117,11 @@ namespace EvtaNix.Libs.Portable
             CreateWebClient(timeout);
             webClient.DownloadStringCompleted += (sender, e) =>
             {
-                // Read before DisposeWebClient, which sets webClient to null and would lose the
-                // timeout flag.
-                var inTimeout = webClient != null && webClient.IsInTimeout;
+                // Read from the client that ran this request; webClient may already be a newer
+                // request's.
+                var inTimeout = ((TimedWebClient)sender).IsInTimeout;
 
-                DisposeWebClient();
+                DisposeWebClient((TimedWebClient)sender);
 
                 // On error, IsResultError has already called the callback: the token state for a
                 // 401, or the error callback otherwise. Only the report is left to send here.
@@ -128,8 +129,7 @@ namespace EvtaNix.Libs.Portable
                 {
                     try
                     {
-                        // Wrapped because a report failure, such as a duplicate key in the query
-                        // values, must not escape the event handler.
+                        // Wrapped because a report failure must not escape the event handler.
                         SendInsightReport(e.Error, url, queryStrings, inTimeout, responseCallback);
                     }
                     catch { }
@@ -250,9 +250,9 @@ namespace EvtaNix.Libs.Portable
             // Same flow as RequestAsync, but the failure report lists the form fields.
             webClient.UploadValuesCompleted += (sender, e) =>
             {
-                var inTimeout = webClient != null && webClient.IsInTimeout;
+                var inTimeout = ((TimedWebClient)sender).IsInTimeout;
 
-                DisposeWebClient();
+                DisposeWebClient((TimedWebClient)sender);
 
                 if (IsResultError<T>(e, responseCallback))
                 {
@@ -353,9 +353,9 @@ namespace EvtaNix.Libs.Portable
             // Same flow as RequestAsync, except that an empty reply body counts as success.
             webClient.UploadStringCompleted += (sender, e) =>
             {
-                var inTimeout = webClient != null && webClient.IsInTimeout;
+                var inTimeout = ((TimedWebClient)sender).IsInTimeout;
 
-                DisposeWebClient();
+                DisposeWebClient((TimedWebClient)sender);
 
                 if (IsResultError<T>(e, responseCallback))
                 {
@@ -470,9 +470,9 @@ namespace EvtaNix.Libs.Portable
             // This path does not use IsResultError, but it gives the same 401 handling inline.
             webClient.UploadDataCompleted += (sender, e) =>
             {
-                var inTimeout = webClient != null && webClient.IsInTimeout;
+                var inTimeout = ((TimedWebClient)sender).IsInTimeout;
 
-                DisposeWebClient();
+                DisposeWebClient((TimedWebClient)sender);
 
                 if (e.Error != null)
                 {
@@ -578,9 +578,9 @@ namespace EvtaNix.Libs.Portable
             CreateWebClient(Timeout);
             webClient.UploadStringCompleted += (sender, e) =>
             {
-                var inTimeout = webClient != null && webClient.IsInTimeout;
+                var inTimeout = ((TimedWebClient)sender).IsInTimeout;
 
-                DisposeWebClient();
+                DisposeWebClient((TimedWebClient)sender);
 
                 // Token errors, including a 401, go to WSTokenErrorCallback and are not turned
                 // into a token state. This keeps a failed refresh from looping back into another
@@ -677,9 +677,9 @@ namespace EvtaNix.Libs.Portable
             // Binary download; the 401 handling matches UploadByteArray.
             webClient.DownloadDataCompleted += (sender, e) =>
             {
-                var inTimeout = webClient != null && webClient.IsInTimeout;
+                var inTimeout = ((TimedWebClient)sender).IsInTimeout;
 
-                DisposeWebClient();
+                DisposeWebClient((TimedWebClient)sender);
 
                 if (e.Error != null)
                 {
@@ -764,8 +764,8 @@ namespace EvtaNix.Libs.Portable
         }
 
         /// <summary>
-        /// Collects request details for WSReportError. Dictionary.Add throws if a query key equals
-        /// "url" or "timeout", or if a key repeats.
+        /// Collects request details for WSReportError. A query key equal to "url", "timeout" or an
+        /// earlier key is left out.
         /// </summary>
         private static void SendInsightReport(Exception e, string url, KeyValuePair<string, string>[] keyValuePair, bool timeout, IWSResponseCallback responseCallback)
         {
@@ -778,7 +778,7 @@ namespace EvtaNix.Libs.Portable
             {
                 for (int i = 0; i < keyValuePair.Length; i++)
                 {
-                    values.Add(keyValuePair[i].Key, keyValuePair[i].Value);
+                    values.TryAdd(keyValuePair[i].Key, keyValuePair[i].Value);
                 }
             }
 
@@ -787,7 +787,7 @@ namespace EvtaNix.Libs.Portable
         }
 
         /// <summary>
-        /// Same as above for form fields; a repeated key or a key named "url" or "timeout" throws.
+        /// Same as above for form fields; a repeated key or a key named "url" or "timeout" is left out.
         /// </summary>
         private static void SendInsightReport(Exception e, string url, NameValueCollection formValues, bool timeout, IWSResponseCallback responseCallback)
         {
@@ -800,7 +800,7 @@ namespace EvtaNix.Libs.Portable
             {
                 for (int i = 0; i < formValues.Count; i++)
                 {
-                    values.Add(formValues.GetKey(i), formValues.Get(i));
+                    values.TryAdd(formValues.GetKey(i), formValues.Get(i));
                 }
             }
 
@@ -829,8 +829,8 @@ namespace EvtaNix.Libs.Portable
         /// </summary>
         public static void CancelAsyncRequest()
         {
-            // The cancelled request may still raise its completed event. Its handler then finds
-            // webClient null and reports inTimeout as false.
+            // The cancelled request may still raise its completed event. Its handler reads its own
+            // client's timeout flag.
             DisposeWebClient();
         }
 

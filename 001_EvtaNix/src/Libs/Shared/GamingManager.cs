@@ -82,10 +82,10 @@ namespace EvtaNix.Libs.Shared
 					}
 					catch (Exception e)
 					{
-						
+						Xamarin.Insights.Report(e);
+						rects = new TRect[0];
 					}}).ContinueWith(t =>{ 
-					// If FindRectsOnImage throws, rects stays null and this loop throws inside the
-					// continuation.
+					// If FindRectsOnImage throws, no hot spot is added.
 					for (int i = 0; i < rects.Length; i++)
 					{
 						ownerGaming.AddHotSpot(rects[i], esito);

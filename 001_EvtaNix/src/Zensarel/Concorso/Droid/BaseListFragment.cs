@@ -212,6 +212,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
             catch (Exception ex)
             {
+                Xamarin.Insights.Report(ex);
             }
         }
 

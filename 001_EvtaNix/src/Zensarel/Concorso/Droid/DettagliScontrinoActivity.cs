@@ -422,17 +422,18 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			par.Height = Convert.ToInt32(premiListHeight * Activity.Application.Resources.DisplayMetrics.Density);
 			premiListContainer.LayoutParameters = par;
 
-			// Here FragmentManager is the child-capable manager for this fragment's host. An
-			// existing prize fragment is reused rather than added twice.
-			premiListFragment = FragmentManager.FindFragmentById(Resource.Id.premiContainer) as PremiListFragment;
+			// The prize list sits in this fragment's view, so this fragment's child manager holds it.
+			// An existing prize fragment is reused rather than added twice.
+			premiListFragment = ChildFragmentManager.FindFragmentById(Resource.Id.premiContainer) as PremiListFragment;
 			if (premiListFragment == null)
 			{
 				premiListFragment = new PremiListFragment();
-				var trans = FragmentManager.BeginTransaction();
+				var trans = ChildFragmentManager.BeginTransaction();
 				trans.Replace(Resource.Id.premiContainer, premiListFragment);
 				trans.Commit();
 			}
 
+			premiListFragment.OnSelectItem -= PremiListFragment_OnSelectItem;
 			premiListFragment.OnSelectItem += PremiListFragment_OnSelectItem;
 		}
 		#endregion

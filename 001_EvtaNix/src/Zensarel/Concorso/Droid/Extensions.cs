@@ -52,10 +52,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
         }
 
+        // One client serves every image request.
+        static readonly HttpClient httpClient = new HttpClient();
+
         static async Task<Bitmap> LoadImageFromUrl(string imageUrl)
         {
-            // A new HttpClient is created for every image request.
-            var httpClient = new HttpClient();
             var task = httpClient.GetByteArrayAsync(imageUrl);
             var imageBytes = await task;
             return imageBytes != null ? await BitmapFactory.DecodeByteArrayAsync(imageBytes, 0, imageBytes.Length) : null;

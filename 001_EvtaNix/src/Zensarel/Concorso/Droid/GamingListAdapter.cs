@@ -258,7 +258,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     ((TextView)(holder.lblEsito)).Text = "NON HAI VINTO";
                 }
                 ((TextView)(holder.lblEsito)).Invalidate();
-                ((TextView)(holder.lblEsito)).Measure(View.MeasureSpec.MakeMeasureSpec(ViewGroup.LayoutParams.WrapContent, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(ViewGroup.LayoutParams.WrapContent, MeasureSpecMode.Exactly));
+                ((TextView)(holder.lblEsito)).Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
                 float wscale = ((float)this.imgW / (float)this.bitmapW);
                 // Centre of the scratch rectangle in view coordinates, used to centre the result
                 // label vertically over it.

@@ -151,6 +151,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			// item use it.
 			owner.gaming = adapter;
 
+			// With no play left the receipt is over, as after confirming its last play.
+			if (adapter.curIdx < 0)
+			{
+				adapter.End();
+				return;
+			}
+
 			SetCurItemActive();
 
 			owner.SetGamingTitle(adapter.curIdx);

@@ -59,8 +59,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             lbl.Text = text;
 
             lbl.Measure(
-                Android.Views.View.MeasureSpec.MakeMeasureSpec(ViewGroup.LayoutParams.WrapContent, Android.Views.MeasureSpecMode.Exactly),
-                Android.Views.View.MeasureSpec.MakeMeasureSpec(ViewGroup.LayoutParams.WrapContent, Android.Views.MeasureSpecMode.Exactly));
+                Android.Views.View.MeasureSpec.MakeMeasureSpec(0, Android.Views.MeasureSpecMode.Unspecified),
+                Android.Views.View.MeasureSpec.MakeMeasureSpec(0, Android.Views.MeasureSpecMode.Unspecified));
 
             lbl.SetX(Convert.ToSingle((labelCenter.X - lbl.MeasuredWidth / 2f)));
             lbl.SetY(Convert.ToSingle((labelCenter.Y - lbl.MeasuredHeight / 2f)));

@@ -277,6 +277,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             public void DisposeEx()
             {
+                StopTracking();
                 owner = null;
                 this.Dispose();
             }

@@ -309,6 +309,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
             else
             {
+                // Once the data request has used its retries, a press of Play no longer waits for it.
+                if (typeof(T) == typeof(WSRecuperaDati) && WSRequestsTries == 3)
+                    btnGiocaPressed = false;
                 showError = true;
             }
 

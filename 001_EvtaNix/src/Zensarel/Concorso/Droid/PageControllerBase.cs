@@ -243,6 +243,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			// Free runs before base.OnDestroy so events are unhooked while the activity is still
 			// valid.
+			HideLoader();
 			Free();
 			base.OnDestroy();
 		}
@@ -332,7 +333,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         /// <summary>
         /// Up to three silent resends happen before an error is shown, so a request can run four
-        /// times in total. The resend runs on the calling thread and, through SendData, shows the
+        /// times in total. The resend runs on the UI thread and, through SendData, shows the
         /// loader again.
         /// </summary>
         public virtual void ResponseError<T>(WSErrorModel error, bool showError = true, string tag = "") where T: IWSInfoEntity
@@ -341,7 +342,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 WSRequestsTries++;
 
-                SendData<T>();
+                RunOnUiThread(() => SendData<T>());
                 return;
             }
 

@@ -146,8 +146,6 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 		void ShowRegolamento()
 		{
-			// startText and endText are built here, but only the bare body is handed to the
-			// fragment.
 			string strParagraph = "font-size:16.0px;";
 
 			string startText = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><html><head><meta http-equiv=\"content-type\" content=\"text/html; charset=utf-8\" /></head><body><div><p style=\"padding:20px 20px 20px 20px; background-color:#EFEFEF; color:#004d97; text-align:justify; " + strParagraph + " font-family:Arial\">";
@@ -167,7 +165,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				transaction.Commit();
 			}
 
-			privacyViewFragment.HtmlText = body;
+			privacyViewFragment.HtmlText = startText + body + endText;
 			// The check box is turned off because this screen only displays the rules and asks for
 			// no acceptance.
 			privacyViewFragment.EnableCheckBox = false;

@@ -29,14 +29,14 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			base.Initialize();
 
-			// Replaces the default transition with a fade into the next screen.
-			this.OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.fade_out);
-
 			Bundle b = new Bundle();
 			// "toInit" asks Home to run first-start setup.
 			b.PutBoolean("toInit", true);
 
 			ApplicationManager.SetState(EvtaNix.Libs.Shared.ApplicationStates.Home, this, b);
+
+			// Replaces the default transition with a fade into the next screen.
+			this.OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.fade_out);
 		}
 	}
 }

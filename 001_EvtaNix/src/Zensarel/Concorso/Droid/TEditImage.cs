@@ -84,9 +84,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				using (var ms = new System.IO.MemoryStream())
 				{
 					bp1.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
-					// GetBuffer returns the whole internal buffer, which can be longer than the
-					// JPEG data that was written.
-					imgBytes = ms.GetBuffer();
+					imgBytes = ms.ToArray();
 				}
                 context.SendData<WSEditImage>();
 			}
@@ -102,7 +100,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 					using (var ms = new System.IO.MemoryStream())
 					{
 						bp1.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
-						returnImageBytes = ms.GetBuffer();
+						returnImageBytes = ms.ToArray();
 					}
 				}
 			}
@@ -252,7 +250,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 								using (var ms = new System.IO.MemoryStream())
 								{
 									bmRed.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
-									imgBytes = ms.GetBuffer();
+									imgBytes = ms.ToArray();
 								}
 							}
 						}

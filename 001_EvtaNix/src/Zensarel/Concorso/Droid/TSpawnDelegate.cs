@@ -136,6 +136,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             catch (System.Exception ex)
             {
                 spawn = null;
+                tcs.TrySetException(ex);
             }
 
             return spawn;
