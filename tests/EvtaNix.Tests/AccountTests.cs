@@ -290,6 +290,9 @@ namespace EvtaNix.Tests
 			using (var taken = BitmapFactory.DecodeFile(file))
 				Assert.Equal((256, 256), (taken.Width, taken.Height));
 			Assert.EndsWith((string)Token(app, "mario.rossi@example.com")["img"], ApplicationManagerBase.ImgProfileServerName);
+			// Re-created while cropping (a rotation), the dialog shows the picked picture again.
+			app.Do($"gallery {Png()}\ntap btnTakePicture\ntap dialogCerca_Button\nrecreate");
+			Assert.Contains("CropView cropView image", app.Screen());
 		}
 
 		[Fact]

@@ -71,6 +71,10 @@ namespace EvtaNix.Libs.Portable
 
         private void StartTimeoutTimer()
         {
+            // StopTimeoutTimer clears the state, so a request after it starts a new one.
+            if (timerState == null)
+                timerState = new TimerState();
+
             // The timer of an earlier request on this client is stopped, so it cannot act on this one.
             if (timerState.timeoutTimer != null)
                 timerState.timeoutTimer.Dispose();

@@ -167,8 +167,9 @@ namespace EvtaNix.Libs.Portable
                         return;
                     }
 
-                    // Only the data field is passed on; the envelope is dropped.
-                    response = tmpResponse.data;
+                    // Only the data field is passed on; the envelope is dropped. An empty body
+                    // deserializes to no envelope, which counts as no data.
+                    response = tmpResponse != null ? tmpResponse.data : default(T);
                     tmpResponse = null;
 
                     // A reply with no data counts as a failure, even though the HTTP call
@@ -269,9 +270,8 @@ namespace EvtaNix.Libs.Portable
 
                 try
                 {
-                    // The reply bytes are decoded as ASCII here, not with the client's UTF-8
-                    // encoding.
-                    var result = Encoding.ASCII.GetString(e.Result);
+                    // The reply bytes are decoded with the client's UTF-8 encoding.
+                    var result = Encoding.UTF8.GetString(e.Result);
                     var tmpResponse = JsonConvert.DeserializeObject<WSResponseEntity<T>>(result,
                     new JsonSerializerSettings { DateFormatString = "dd/MM/yyyy" });
 
@@ -504,9 +504,8 @@ namespace EvtaNix.Libs.Portable
                 WSResponseEntity<T> tmpResponse = null;
                 try
                 {
-                    // The reply bytes are decoded as ASCII here, not with the client's UTF-8
-                    // encoding.
-                    var result = Encoding.ASCII.GetString(e.Result);
+                    // The reply bytes are decoded with the client's UTF-8 encoding.
+                    var result = Encoding.UTF8.GetString(e.Result);
                     tmpResponse = JsonConvert.DeserializeObject<WSResponseEntity<T>>(result,
                      new JsonSerializerSettings { DateFormatString = "dd/MM/yyyy" });
                 }
@@ -518,7 +517,7 @@ namespace EvtaNix.Libs.Portable
                     return;
                 }
 
-                response = tmpResponse.data;
+                response = tmpResponse != null ? tmpResponse.data : default(T);
                 tmpResponse = null;
 
                 if (response == null)

@@ -530,12 +530,12 @@ namespace EvtaNix.Libs.Shared
 		}
 
 		/// <summary>
-		/// Unlike most callbacks, this one does not check WSDelegate, so a delegate must still be
-		/// registered when it runs.
+		/// Like the other callbacks, does nothing once the delegate has been cleared.
 		/// </summary>
 		public virtual void WSStringResponseCallback<T>(string response) where T : IWSInfoEntity
 		{
-			WSDelegate.StringResponseSuccess<T> (response);
+			if (WSDelegate != null)
+				WSDelegate.StringResponseSuccess<T> (response);
 		}
 
 		/// <summary>

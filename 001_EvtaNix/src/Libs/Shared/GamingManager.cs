@@ -37,19 +37,28 @@ namespace EvtaNix.Libs.Shared
 			// Plays are consumed from the last index down to zero, so the top layer starts at
 			// count - 1.
 			ownerGaming.curIdx = count - 1;
+			bool loaded = false;
 			Task.Factory.StartNew(() =>
 				{
 					try
 					{
-						ownerGaming.SetImageFromFileName(imgFilename, w, h);
+						ownerGaming.SetImageFromFileName(imgFilename, w, h).Wait();
 						ownerGaming.SetBytesFromImage();
+						loaded = true;
 					}
 					catch (Exception e)
 					{
-						
+						Xamarin.Insights.Report(e);
 					}
 			}).ContinueWith(t =>
 				{
+					// With no image or bytes no view is made and the layout stays uninitialized.
+					if (!loaded)
+					{
+						ownerPageController.HideLoader();
+						return;
+					}
+
 					// First view is centred vertically; each later view is pushed a further half
 					// display height down, e.g. display 1000, h 400 gives y 300, 800, 1300.
 					int yAdd = ownerPageController.DisplayHeight / 2 - h / 2;
@@ -116,10 +125,11 @@ namespace EvtaNix.Libs.Shared
 
         public void GestureMove(TPoint startP, TPoint endP, float spessore)
 		{
-			// A null result leaves imgBytes null, so the displayed image is not refreshed.
-			ownerGaming.imgBytes = GraphicsUtils.PanGesture(startP, endP, spessore, ownerGaming.imgBytes, ownerGaming.bitmapW, ownerGaming.bitmapH, ownerGaming.HotSpotList, new RGBColor(255, 255, 255, 255));
-			if (ownerGaming.imgBytes != null)
+			// A null result leaves imgBytes and the displayed image unchanged.
+			var bytes = GraphicsUtils.PanGesture(startP, endP, spessore, ownerGaming.imgBytes, ownerGaming.bitmapW, ownerGaming.bitmapH, ownerGaming.HotSpotList, new RGBColor(255, 255, 255, 255));
+			if (bytes != null)
 			{
+				ownerGaming.imgBytes = bytes;
 				ownerGaming.SetCurImageFromBytes();
 			}
 		}

@@ -215,16 +215,16 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         /// </summary>
         private void UpdateDays(int curMonthIdx, int curYearIdx)
         {
-            // This is the 0-based position and is used directly as the selection index below.
-            curDay = spDay.SelectedItemPosition;
+            // The day is 1-based, as everywhere in this class; the selection index is one less.
+            curDay = spDay.SelectedItemPosition + 1;
             curMonth = curMonthIdx+1;
             curYear = 1900+curYearIdx;
 
             String[] days = GetDays(curMonth, curYear);
 
-            if (curDay >= days.Length)
+            if (curDay > days.Length)
             {
-                curDay = days.Length - 1;
+                curDay = days.Length;
             }
 
             try
@@ -244,7 +244,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             spinnerAdapter.SetDropDownViewResource(Resource.Layout.calendarSpinnerDropDownCellLayout);
             spDay.Adapter = spinnerAdapter;
 
-            spDay.SetSelection(curDay);
+            spDay.SetSelection(curDay - 1);
         }
 
         private void SpDay_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)

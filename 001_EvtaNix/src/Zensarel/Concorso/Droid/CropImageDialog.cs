@@ -50,8 +50,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			base.OnCreate(savedInstanceState);
 			Cancelable = false;
 
-			// Saved state takes priority over Arguments, but nothing here writes ARG_IMGPATH into
-			// saved state.
+			// Saved state takes priority over Arguments; OnSaveInstanceState writes ARG_IMGPATH.
 			if (savedInstanceState != null)
 			{
 				// Restore all instance state variables
@@ -64,6 +63,12 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				imgPath = Arguments.GetString(ARG_IMGPATH);
 			}
 
+		}
+
+		public override void OnSaveInstanceState(Bundle outState)
+		{
+			base.OnSaveInstanceState(outState);
+			outState.PutString(ARG_IMGPATH, imgPath);
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container,

@@ -60,7 +60,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				int halfHeight = bitmapHeight / 2;
 				int halfWidth = bitmapWidth / 2;
 
-				while ((halfHeight / inSampleSize) > reqHeight && (halfWidth / inSampleSize) > reqWidth)
+				while ((halfHeight / inSampleSize) >= reqHeight && (halfWidth / inSampleSize) >= reqWidth)
 				{
 					inSampleSize *= 2;
 				}

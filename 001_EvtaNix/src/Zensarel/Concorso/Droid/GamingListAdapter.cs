@@ -452,10 +452,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         public void GestureMove(TPoint startP, TPoint endP, double spessore)
         {
-            // PanGesture may return null; the displayed image then stays unchanged.
-            imgBytes = GraphicsUtils.PanGesture(startP, endP, spessore, imgBytes, bitmapW, bitmapH, this.HotSpotList, new RGBColor(255, 255, 255, 255));
-            if (imgBytes != null)
+            // PanGesture may return null; the bytes and the displayed image then stay unchanged.
+            var bytes = GraphicsUtils.PanGesture(startP, endP, spessore, imgBytes, bitmapW, bitmapH, this.HotSpotList, new RGBColor(255, 255, 255, 255));
+            if (bytes != null)
+            {
+                imgBytes = bytes;
                 SetCurImageFromBytes();
+            }
         }
 
         public void GrattaSubito()

@@ -64,7 +64,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             // Reuses a ProfileFragment already restored by the fragment manager, so re-creation
             // does not stack duplicates.
-            var fm = FragmentManager;
+            var fm = ChildFragmentManager;
             profileFragment = fm.FindFragmentById(Resource.Id.profile_container) as ProfileFragment;
             if (profileFragment == null)
             {

@@ -59,15 +59,16 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 
 			// A crop dialog that already exists is reused by its tag, for example after a
-			// rotation, and no new OnCrop handler is attached to it.
+			// rotation: it is already shown and gets this OnCrop handler, once.
 			cropDialog = context.FragmentManager.FindFragmentByTag("CropImageDialog") as CropImageDialog;
 
 			if (cropDialog == null)
 			{
 				cropDialog = CropImageDialog.NewInstance(tempFilePath);
-				cropDialog.OnCrop += Dialog_OnCrop;
+				cropDialog.Show(context.FragmentManager, "CropImageDialog");
 			}
-			cropDialog.Show(context.FragmentManager, "CropImageDialog");		
+			cropDialog.OnCrop -= Dialog_OnCrop;
+			cropDialog.OnCrop += Dialog_OnCrop;
 		}
 
 		void Dialog_OnCrop(object sender, CropImageDialog.CropImageDialogEventArgs e)
