@@ -21,7 +21,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		/// The dialog cannot be cancelled, and it uses the theme resource id passed to the base
 		/// class.
 		/// </summary>
-		public ProgressDialog(Context context, string txtToShow) : base(context, 2131165597)
+		public ProgressDialog(Context context, string txtToShow) : base(context, Resource.Style.LoadingDialogStyle)
 		{
 			SetCancelable(false);
 			this.txtToShow = txtToShow;
