@@ -29,8 +29,8 @@ namespace EvtaNix.Tests
 			var eighteen = DateTime.Today.AddYears(-18);
 			Assert.True(ValidateUtils.AdultWithBirthDay(eighteen));
 			Assert.False(ValidateUtils.AdultWithBirthDay(eighteen.AddDays(1)));
-			Assert.True(ValidateUtils.isLearpYear(2016) && ValidateUtils.isLearpYear(2000));
-			Assert.False(ValidateUtils.isLearpYear(2017) || ValidateUtils.isLearpYear(1900));
+			Assert.True(ValidateUtils.isLeapYear(2016) && ValidateUtils.isLeapYear(2000));
+			Assert.False(ValidateUtils.isLeapYear(2017) || ValidateUtils.isLeapYear(1900));
 		}
 
 		[Fact]

@@ -32,7 +32,7 @@ namespace EvtaNix.Utils
 			return int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out n);
 		}
 
-		public static bool isLearpYear(int year)
+		public static bool isLeapYear(int year)
 		{
 			return DateTime.IsLeapYear(year);
 		}

@@ -277,7 +277,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     nDays = 31;
                     break;
                 case 2:
-                    if (ValidateUtils.isLearpYear(year))
+                    if (ValidateUtils.isLeapYear(year))
                         nDays = 29;
                     else
                         nDays = 28;
