@@ -86,16 +86,16 @@ namespace EvtaNix.Tests
 			var r = hotSpot.rect;
 			Func<double, double, byte> alpha = (x, y) => px[((int)y * w + (int)x) * 4 + 3];
 			var white = new RGBColor(255, 255, 255, 255);
-			Assert.Equal(100f, GamingManager.GetRemovedPointsFromHotSpot(hotSpot));
+			Assert.Equal(100f, GamingManager.GetCoveredPercentFromHotSpot(hotSpot));
 
 			px = GraphicsUtils.PanGesture(new TPoint(r.X, r.MidY), new TPoint(r.X + r.Width, r.MidY), 10, px, w, h, spots, white);
 			Assert.Equal(0, alpha(r.MidX, r.MidY));
 			Assert.Equal(255, alpha(r.MidX, r.Y));
-			Assert.InRange(GamingManager.GetRemovedPointsFromHotSpot(hotSpot), 86f, 90f);
+			Assert.InRange(GamingManager.GetCoveredPercentFromHotSpot(hotSpot), 86f, 90f);
 
 			// "Gratta subito": one stroke as thick as the area clears all of it, and not the rows beside it.
 			px = GraphicsUtils.PanGesture(new TPoint(r.X, r.MidY), new TPoint(r.X + r.Width, r.MidY), r.Height, px, w, h, spots, white);
-			Assert.Equal(0f, GamingManager.GetRemovedPointsFromHotSpot(hotSpot));
+			Assert.Equal(0f, GamingManager.GetCoveredPercentFromHotSpot(hotSpot));
 			for (double y = r.Y; y < r.Y + r.Height; y++)
 				for (double x = r.X; x < r.X + r.Width; x++)
 					Assert.Equal(0, alpha(x, y));

@@ -138,7 +138,7 @@ namespace EvtaNix.Libs.Shared
 		/// Returns the percentage of hotspot pixels still covered: 30 of 120 removed gives 100 - 25
 		/// = 75. Integer division truncates; an empty pixel array divides by zero.
 		/// </summary>
-		public static float GetRemovedPointsFromHotSpot(IHotSpot hotSpot)
+		public static float GetCoveredPercentFromHotSpot(IHotSpot hotSpot)
 		{
 			int removed = 0;
 			for (int i = 0; i < hotSpot.PixelsToRemove.Length; i++)

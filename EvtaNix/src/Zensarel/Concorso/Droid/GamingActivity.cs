@@ -380,7 +380,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 return 100;
 
             IHotSpot h = this.gaming.HotSpotList[idx];
-            return GamingManager.GetRemovedPointsFromHotSpot(h);
+            return GamingManager.GetCoveredPercentFromHotSpot(h);
         }
         
         #endregion
