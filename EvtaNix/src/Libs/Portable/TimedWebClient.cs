@@ -65,8 +65,7 @@ namespace EvtaNix.Libs.Portable
         {
             // A timer starts for each request, and each call replaces timerState.timeoutTimer.
             StartTimeoutTimer();
-            var result = base.GetWebRequest(address);
-            return result;
+            return base.GetWebRequest(address);
         }
 
         private void StartTimeoutTimer()
@@ -79,10 +78,8 @@ namespace EvtaNix.Libs.Portable
             if (timerState.timeoutTimer != null)
                 timerState.timeoutTimer.Dispose();
 
-            TimerCallback tcb = CheckStatus;
-            // Period -1 makes the timer fire only once, Timeout ms from now.
-            Timer t = new Timer(tcb, timerState, Timeout, -1);
-            timerState.timeoutTimer = t;
+            // An infinite period makes the timer fire only once, Timeout ms from now.
+            timerState.timeoutTimer = new Timer(CheckStatus, timerState, Timeout, System.Threading.Timeout.Infinite);
             this.IsInTimeout = false;
         }
 

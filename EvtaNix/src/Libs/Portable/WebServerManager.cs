@@ -766,18 +766,18 @@ namespace EvtaNix.Libs.Portable
         /// Collects request details for WSReportError. A query key equal to "url", "timeout" or an
         /// earlier key is left out.
         /// </summary>
-        private static void SendInsightReport(Exception e, string url, KeyValuePair<string, string>[] keyValuePair, bool timeout, IWSResponseCallback responseCallback)
+        private static void SendInsightReport(Exception e, string url, KeyValuePair<string, string>[] queryStrings, bool timeout, IWSResponseCallback responseCallback)
         {
             var values = new Dictionary<string, string>();
 
             values.Add("url", url);
             values.Add("timeout", timeout.ToString());
 
-            if (keyValuePair != null)
+            if (queryStrings != null)
             {
-                for (int i = 0; i < keyValuePair.Length; i++)
+                for (int i = 0; i < queryStrings.Length; i++)
                 {
-                    values.TryAdd(keyValuePair[i].Key, keyValuePair[i].Value);
+                    values.TryAdd(queryStrings[i].Key, queryStrings[i].Value);
                 }
             }
 
