@@ -78,10 +78,8 @@ namespace EvtaNix.Utils
 
         void StartSpawnTimer()
         {
-            TimerCallback tcb = CheckStatus;
             // First tick fires immediately, then every second until CheckStatus reschedules it.
-            Timer staticTimer = new Timer(tcb, spawnTimer, 0, 1000);
-            spawnTimer.timeoutTimer = staticTimer;
+            spawnTimer.timeoutTimer = new Timer(CheckStatus, spawnTimer, 0, 1000);
         }
 
         public void StopTimeoutTimer()
@@ -117,12 +115,12 @@ namespace EvtaNix.Utils
                     // A new Random per tick is seeded from the clock, so ticks close together can
                     // draw equal values.
                     Random rnd = new Random();
-                    var number = Convert.ToInt32((rnd.NextDouble() * 500));
+                    var delay = Convert.ToInt32((rnd.NextDouble() * 500));
 
                     // Reschedules both due time and period to 0–500 ms, e.g. NextDouble 0.37 gives
                     // 185 ms; a 0 draws leaves the period at zero so the timer fires once and
                     // stops.
-                    spawnTimer.timeoutTimer.Change(number, number);
+                    spawnTimer.timeoutTimer.Change(delay, delay);
 
                     lock (locker)
                     {
@@ -156,7 +154,7 @@ namespace EvtaNix.Utils
                 // Linear pick within the range, e.g. Min 20, Max 60, draw 0.25 gives 30.
                 float rndSize = Convert.ToSingle(spawnSizeRange.Min + (spawnSizeRange.Max - spawnSizeRange.Min) * rnd.NextDouble());
 
-                ISpawnObject spawn = await GetNewSpan(rndPos, rndSize);
+                ISpawnObject spawn = await GetNewSpawn(rndPos, rndSize);
                 // Disposed meanwhile: the new spawn is released instead of started.
                 if (spawn != null && spawnList == null)
                     spawn.DisposeEx();
@@ -174,7 +172,7 @@ namespace EvtaNix.Utils
         /// <summary>
         /// Turns any delegate failure into a null result, which the caller ignores.
         /// </summary>
-        public async Task<ISpawnObject> GetNewSpan(TPoint rndPos, float rndSize)
+        public async Task<ISpawnObject> GetNewSpawn(TPoint rndPos, float rndSize)
         {
             ISpawnObject ret;
             try {

@@ -291,8 +291,7 @@ namespace EvtaNix.Libs.Shared
 		{
 			get
 			{
-				bool verified = ConcorsoApp.preferences.GetBoolean (KEY_EMAILVERIFIED, false);
-				return verified;
+				return ConcorsoApp.preferences.GetBoolean (KEY_EMAILVERIFIED, false);
 			}
 			set
 			{
@@ -514,7 +513,7 @@ namespace EvtaNix.Libs.Shared
 		/// </summary>
 		public virtual void WSResponseCallback<T>(T response) where T : IWSInfoEntity
 		{
-			if (response.status_code == 10) {
+			if (response.status_code == WSResponse.WS_TOKEN) {
 				//richiesta access_token
 				UpdateToken<T> (WSDelegate);
 				return;
@@ -545,7 +544,7 @@ namespace EvtaNix.Libs.Shared
 		public virtual void WSSimulatedResponse<T>(T response, WSJsonModelBase values)  where T : IWSInfoEntity
 		{
 			ConcorsoManager.SimulateWebResponse (response, values);
-			if (response.status_code == 0)
+			if (response.status_code == WSResponse.WS_OK)
 				WSDelegate.ResponseSuccess (response);
 			else
 				WSDelegate.ResponseInfoError (response);
@@ -558,17 +557,17 @@ namespace EvtaNix.Libs.Shared
 		/// </summary>
 		public virtual void WSErrorCallback<T>(Exception e) where T : IWSInfoEntity
 		{
-			string sResult = string.Empty;
+			string errorBody = string.Empty;
 			WSErrorModel errors = null;
 
 			if (WSDelegate != null) {
 				if (e is WebException && (e as WebException).Response != null) {
-					var resp = (e as WebException).Response.GetResponseStream ();
-					if (resp != null) {
+					var responseStream = (e as WebException).Response.GetResponseStream ();
+					if (responseStream != null) {
 						try	{
-							using (var reader = new StreamReader (resp)) {
-								sResult = reader.ReadToEnd ();
-								errors = JsonConvert.DeserializeObject<WSErrorModel> (sResult);
+							using (var reader = new StreamReader (responseStream)) {
+								errorBody = reader.ReadToEnd ();
+								errors = JsonConvert.DeserializeObject<WSErrorModel> (errorBody);
 							}
 						}
 						catch {
@@ -885,12 +884,12 @@ namespace EvtaNix.Libs.Shared
 					timeout: 30000);
 		}
 
-		public static void ConfermaGrattataRequest(int idScontrino, int igGiocata, IWSDelegate responseCallback)
+		public static void ConfermaGrattataRequest(int idScontrino, int idGiocata, IWSDelegate responseCallback)
 		{
 			WSDelegate = responseCallback;
 
 			//URL = host/api/scontrini/{id}/giocate/{id}
-			var url = Host + "/scontrini/" + idScontrino + "/giocate/" + igGiocata;
+			var url = Host + "/scontrini/" + idScontrino + "/giocate/" + idGiocata;
 			//verifica connessione dati!!
 			if (!CheckConnection (url)) {
 				Instance.WSNoConnection<WSConfermaGrattata> ();

@@ -136,7 +136,7 @@ namespace EvtaNix.Libs.Shared
 			}
 			else
 			{
-				response.status_code = 403;
+				response.status_code = WSResponse.WS_UTENTENONREG;
 				response.message = "Utente non registrato";
 			}
 		}

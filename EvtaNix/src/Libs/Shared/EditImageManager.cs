@@ -32,8 +32,8 @@ namespace EvtaNix.Libs.Shared {
         public async Task DeleteImg() {
             {
                 owner.ShowLoader(null, false);
-                var res = false;
-                // The file delete runs on a pool thread, and any exception only sets res to false,
+                var deleted = false;
+                // The file delete runs on a pool thread, and any exception only sets deleted to false,
                 // so failures reach the user through PluginError rather than as a thrown error.
                 await Task.Factory.StartNew(() => {
                     try {
@@ -41,13 +41,13 @@ namespace EvtaNix.Libs.Shared {
                         if (File.Exists(avatarPicFilename)) {
                             File.Delete(avatarPicFilename);
                         }
-                        res = true;
+                        deleted = true;
                     } catch {
-                        res = false;
+                        deleted = false;
                     }
                 }).ContinueWith(t => {
                     owner.HideLoader();
-                    if (res) {
+                    if (deleted) {
                         // Runs after the local file is gone, so GetImgProfile reads a state with
                         // no saved picture.
                         SetImgProfileToView();
@@ -123,23 +123,23 @@ namespace EvtaNix.Libs.Shared {
         /// </summary>
         public async Task<bool> SetProfileImage() {
             owner.ShowLoader(null, false);
-            var bRes = await editImage.SaveImageToDevice();
+            var saved = await editImage.SaveImageToDevice();
             owner.HideLoader();
-            if (bRes) {
+            if (saved) {
                 editImage.tempFilePath = string.Empty;
                 editImage.imgBytes = null;
             } else {
                 editImage.PluginError();
             }
-            return bRes;
+            return saved;
         }
 
         public void SetImgProfileToView() {
             if (ApplicationManagerBase.IsLogged) {
                 // The stream is disposed as soon as the view setter returns, so the view must copy
                 // what it needs during the call.
-                using (FileStream outStream = ApplicationManagerBase.GetImgProfile()) {
-                    editImage.SetImgProfileToView(outStream);
+                using (FileStream imgStream = ApplicationManagerBase.GetImgProfile()) {
+                    editImage.SetImgProfileToView(imgStream);
                 }
             } else {
                 editImage.SetImgProfileToView(null);

@@ -105,7 +105,7 @@ namespace EvtaNix.Libs.Shared
 		{
 			// A 403 means the account does not exist, so the new-user path is taken and the error
 			// is not forwarded.
-			if (response.status_code == 403)
+			if (response.status_code == WSResponse.WS_UTENTENONREG)
 			{
 				if (OnNewUser != null)
 					OnNewUser(this, new LoginManagerEventArgs());
@@ -124,7 +124,7 @@ namespace EvtaNix.Libs.Shared
 		public virtual void ResponseError<T>(WSErrorModel error, bool showError = true, string tag = "") where T : IWSInfoEntity
 		{
 			// Same new-user mapping for transport errors carrying a 403 status.
-			if (error != null && error.status_code == 403)
+			if (error != null && error.status_code == WSResponse.WS_UTENTENONREG)
 			{
 				if (OnNewUser != null)
 					OnNewUser(this, new LoginManagerEventArgs());
