@@ -56,60 +56,60 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         {
             State = state;
 
-            using (var data = new Android.Content.Intent())
+            using (var intent = new Android.Content.Intent())
             {
                 if (extras != null)
-                    data.PutExtras(extras);
+                    intent.PutExtras(extras);
 
                 switch (state)
                 {
-                    case ApplicationStates.Home: data.SetClass(context, typeof(MainActivity));
+                    case ApplicationStates.Home: intent.SetClass(context, typeof(MainActivity));
                         // Going Home clears the task so Back cannot return to the pages of a
                         // finished play; from the splash screen the flags are skipped, so Home
                         // starts normally there.
                         if (!(context is SplashActivity))
                         {
-                            data.AddFlags(ActivityFlags.ClearTask);
-                            data.AddFlags(ActivityFlags.NewTask);
+                            intent.AddFlags(ActivityFlags.ClearTask);
+                            intent.AddFlags(ActivityFlags.NewTask);
                         }
                         break;
-                    case ApplicationStates.Login: data.SetClass(context, typeof(LoginActivity)); break;
-                    case ApplicationStates.Privacy: data.SetClass(context, typeof(PrivacyActivity)); break;
-                    case ApplicationStates.Register: data.SetClass(context, typeof(RegisterActivity)); break;
-                    case ApplicationStates.ExtraReg: data.SetClass(context, typeof(ExtraRegActivity)); break;
-                    case ApplicationStates.EditProfile: data.SetClass(context, typeof(EditProfileActivity)); break;
-                    case ApplicationStates.Gaming: data.SetClass(context, typeof(GamingActivity)); break;
-                    case ApplicationStates.Scontrino: data.SetClass(context, typeof(ScontrinoActivity)); break;
-                    case ApplicationStates.Giocate: data.SetClass(context, typeof(GiocateActivity)); break;
-                    case ApplicationStates.Codici: data.SetClass(context, typeof(CodiciActivity)); break;
-                    case ApplicationStates.Settings: data.SetClass(context, typeof(SettingsActivity)); break;
-                    case ApplicationStates.RecuperaPassword: data.SetClass(context, typeof(RecuperaPasswordActivity)); break;
-                    case ApplicationStates.DataScontrino: data.SetClass(context, typeof(DataScontrinoActivity)); break;
-                    case ApplicationStates.ListaScontrini: data.SetClass(context, typeof(ListaScontriniActivity)); break;
-                    case ApplicationStates.DettagliScontrino: data.SetClass(context, typeof(DettagliScontrinoActivity)); break;
-                    case ApplicationStates.Esito: data.SetClass(context, typeof(EsitoActivity)); break;
-                    case ApplicationStates.FineGiocate: data.SetClass(context, typeof(FineGiocateActivity)); break;
-                    case ApplicationStates.FineGiocateVincita: data.SetClass(context, typeof(FineGiocateVincitaActivity)); break;
-                    case ApplicationStates.Riepilogo: data.SetClass(context, typeof(ConfermaActivity)); break;
+                    case ApplicationStates.Login: intent.SetClass(context, typeof(LoginActivity)); break;
+                    case ApplicationStates.Privacy: intent.SetClass(context, typeof(PrivacyActivity)); break;
+                    case ApplicationStates.Register: intent.SetClass(context, typeof(RegisterActivity)); break;
+                    case ApplicationStates.ExtraReg: intent.SetClass(context, typeof(ExtraRegActivity)); break;
+                    case ApplicationStates.EditProfile: intent.SetClass(context, typeof(EditProfileActivity)); break;
+                    case ApplicationStates.Gaming: intent.SetClass(context, typeof(GamingActivity)); break;
+                    case ApplicationStates.Scontrino: intent.SetClass(context, typeof(ScontrinoActivity)); break;
+                    case ApplicationStates.Giocate: intent.SetClass(context, typeof(GiocateActivity)); break;
+                    case ApplicationStates.Codici: intent.SetClass(context, typeof(CodiciActivity)); break;
+                    case ApplicationStates.Settings: intent.SetClass(context, typeof(SettingsActivity)); break;
+                    case ApplicationStates.RecuperaPassword: intent.SetClass(context, typeof(RecuperaPasswordActivity)); break;
+                    case ApplicationStates.DataScontrino: intent.SetClass(context, typeof(DataScontrinoActivity)); break;
+                    case ApplicationStates.ListaScontrini: intent.SetClass(context, typeof(ListaScontriniActivity)); break;
+                    case ApplicationStates.DettagliScontrino: intent.SetClass(context, typeof(DettagliScontrinoActivity)); break;
+                    case ApplicationStates.Esito: intent.SetClass(context, typeof(EsitoActivity)); break;
+                    case ApplicationStates.FineGiocate: intent.SetClass(context, typeof(FineGiocateActivity)); break;
+                    case ApplicationStates.FineGiocateVincita: intent.SetClass(context, typeof(FineGiocateVincitaActivity)); break;
+                    case ApplicationStates.Riepilogo: intent.SetClass(context, typeof(ConfermaActivity)); break;
 
-                    case ApplicationStates.ConfermaEmail: data.SetClass(context, typeof(ConfermaEmailActivity)); break;
+                    case ApplicationStates.ConfermaEmail: intent.SetClass(context, typeof(ConfermaEmailActivity)); break;
 
-                    case ApplicationStates.Regolamento: data.SetClass(context, typeof(RegolamentoActivity)); break;
+                    case ApplicationStates.Regolamento: intent.SetClass(context, typeof(RegolamentoActivity)); break;
 
-                    case ApplicationStates.NoService: data.SetClass(context, typeof(NoServiceActivity)); break;
+                    case ApplicationStates.NoService: intent.SetClass(context, typeof(NoServiceActivity)); break;
                     
-                    case ApplicationStates.Contatti: data.SetClass(context, typeof(ContattiActivity)); break;
+                    case ApplicationStates.Contatti: intent.SetClass(context, typeof(ContattiActivity)); break;
 
-                    case ApplicationStates.Aggiornamento: data.SetClass(context, typeof(AggiornamentoActivity)); break;
+                    case ApplicationStates.Aggiornamento: intent.SetClass(context, typeof(AggiornamentoActivity)); break;
 
-                    case ApplicationStates.Premi: data.SetClass(context, typeof(PremiActivity)); break;
+                    case ApplicationStates.Premi: intent.SetClass(context, typeof(PremiActivity)); break;
 
-                    case ApplicationStates.ConfermaPunti: data.SetClass(context, typeof(ConfermaPuntiActivity)); break;
-                    case ApplicationStates.ScaricaPunti: data.SetClass(context, typeof(ScaricaPuntiActivity)); break;
+                    case ApplicationStates.ConfermaPunti: intent.SetClass(context, typeof(ConfermaPuntiActivity)); break;
+                    case ApplicationStates.ScaricaPunti: intent.SetClass(context, typeof(ScaricaPuntiActivity)); break;
                 }
                 // A state with no case leaves the intent without a target class, and starting it
                 // then fails.
-                context.StartActivity(data);
+                context.StartActivity(intent);
             }
         }
 
@@ -149,13 +149,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     // response.
                     parameters.PutString("fields", "email");
 
-                    GraphRequestCallback gCallBack = new GraphRequestCallback();
-                    gCallBack.HandleCompleted = delegate(Xamarin.Facebook.GraphResponse arg1)
+                    GraphRequestCallback graphCallback = new GraphRequestCallback();
+                    graphCallback.HandleCompleted = delegate(Xamarin.Facebook.GraphResponse response)
                     {
-                        // With no callback registered, execution falls through and reads arg1,
+                        // With no callback registered, execution falls through and reads response,
                         // which may be null; that read is inside the try below and leaves EMail
                         // empty.
-                        if (arg1 == null || arg1.Error != null)
+                        if (response == null || response.Error != null)
                         {
                             if (onComplete != null)
                             {
@@ -168,9 +168,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                         // an empty address, so sign-in still reports success.
                         try
                         {
-                            if (arg1.JSONObject != null)
+                            if (response.JSONObject != null)
                             {
-                                EMail = arg1.JSONObject.GetString("email");
+                                EMail = response.JSONObject.GetString("email");
                             }
                             else
                             {
@@ -187,8 +187,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
                     };
 
-                    request = new Xamarin.Facebook.GraphRequest(token, "/" + token.UserId, parameters, Xamarin.Facebook.HttpMethod.Get, gCallBack);
-                    // Asynchronous: the result arrives later through gCallBack, not before this
+                    request = new Xamarin.Facebook.GraphRequest(token, "/" + token.UserId, parameters, Xamarin.Facebook.HttpMethod.Get, graphCallback);
+                    // Asynchronous: the result arrives later through graphCallback, not before this
                     // method returns.
                     request.ExecuteAsync();
                 }
@@ -207,11 +207,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         public class GraphRequestCallback : Java.Lang.Object, Xamarin.Facebook.GraphRequest.ICallback
         {
             public System.Action<Xamarin.Facebook.GraphResponse> HandleCompleted { get; set; }
-            public void OnCompleted(Xamarin.Facebook.GraphResponse p1)
+            public void OnCompleted(Xamarin.Facebook.GraphResponse response)
             {
                 var handler = HandleCompleted;
                 if (handler != null)
-                    handler(p1);
+                    handler(response);
             }
         }
 
@@ -250,13 +250,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     }
                     else
                     {
-                        var fileR = new Java.IO.RandomAccessFile(file, "r");
+                        var reader = new Java.IO.RandomAccessFile(file, "r");
                         // The whole file is read as the identifier; the length cast to int is
                         // enough for a 36-character UUID.
-                        var _bytes_array = new byte[(int)fileR.Length()];
-                        fileR.ReadFully(_bytes_array);
-                        fileR.Close();
-                        UniqueIdentifier = Org.Apache.Http.Util.EncodingUtils.GetAsciiString(_bytes_array);
+                        var bytes = new byte[(int)reader.Length()];
+                        reader.ReadFully(bytes);
+                        reader.Close();
+                        UniqueIdentifier = Org.Apache.Http.Util.EncodingUtils.GetAsciiString(bytes);
                     }
 
                     file = null;

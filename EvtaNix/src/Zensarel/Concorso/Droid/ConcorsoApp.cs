@@ -127,11 +127,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         /// Looks up a string resource by name; returns empty when the name is null or no resource
         /// matches.
         /// </summary>
-        public string GetStringFromResourceName(string aString)
+        public string GetStringFromResourceName(string resourceName)
         {
             string toReturn = string.Empty;
 
-            int stringId = (aString != null)?Resources.GetIdentifier(aString, "string", PackageName):0;
+            int stringId = (resourceName != null)?Resources.GetIdentifier(resourceName, "string", PackageName):0;
                 
             if (stringId != 0)
             {

@@ -35,16 +35,16 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		/// </summary>
 		public static Bitmap GetBitmapFromBytes(byte[] data, int w, int h)
 		{
-			Bitmap b = Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888);
+			Bitmap bitmap = Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888);
 
 			using (ByteBuffer buffer = ByteBuffer.Wrap(data))
 			{
 				buffer.Rewind();
 
-				b.CopyPixelsFromBuffer(buffer);
+				bitmap.CopyPixelsFromBuffer(buffer);
 			}
 
-			return b;
+			return bitmap;
 		}
 
 		/// <summary>

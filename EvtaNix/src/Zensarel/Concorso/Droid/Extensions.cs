@@ -24,14 +24,14 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         {
             activity.RunOnUiThread(() =>
                  {
-                     var b = new AlertDialog.Builder(activity);
-                     b.SetTitle(Resource.String.app_name);
-                     b.SetMessage(message);
-                     b.SetPositiveButton("OK", (s, e) =>
+                     var builder = new AlertDialog.Builder(activity);
+                     builder.SetTitle(Resource.String.app_name);
+                     builder.SetMessage(message);
+                     builder.SetPositiveButton("OK", (s, e) =>
                      {
                          (s as AlertDialog).Dismiss();
                      });
-                     var dialog = b.Create();
+                     var dialog = builder.Create();
                      dialog.Show();
                  });
 
@@ -57,8 +57,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         static async Task<Bitmap> LoadImageFromUrl(string imageUrl)
         {
-            var task = httpClient.GetByteArrayAsync(imageUrl);
-            var imageBytes = await task;
+            var imageBytes = await httpClient.GetByteArrayAsync(imageUrl);
             return imageBytes != null ? await BitmapFactory.DecodeByteArrayAsync(imageBytes, 0, imageBytes.Length) : null;
         }
 

@@ -123,16 +123,14 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             int height = Convert.ToInt32(width * 215f / 337f);
 
             // caricamento immagine
-            var bmp = await SetImageFromFileName(string.Format("{0}", Resource.Drawable.grattavincismd), width, height);
+            await SetImageFromFileName(string.Format("{0}", Resource.Drawable.grattavincismd), width, height);
 
             // cerca rect solido (hotspot)
             await this.FindHotSpot();
 
-            var t = Task.Factory.StartNew(() => {
+            await Task.Factory.StartNew(() => {
                 SetBytesFromImage();
             });
-
-            await t;
 
             ownerGaming.HideLoader();
 
@@ -189,38 +187,38 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
             else
             {
-                LayoutInflater litf = LayoutInflater.FromContext(this.Context);
+                LayoutInflater inflater = LayoutInflater.FromContext(this.Context);
 
-                view = litf.Inflate(Resource.Layout.GamingItem, parent, false) as RelativeLayout;
+                view = inflater.Inflate(Resource.Layout.GamingItem, parent, false) as RelativeLayout;
                 holder = new Holder();
                 holder.imgGrattaVinci = view.FindViewById<ImageView>(Resource.Id.imgGrattaVinci);
                 holder.lblEsito = view.FindViewById<AutofitTextView>(Resource.Id.lblEsito);
                 holder.btnGrattaSubito = view.FindViewById<Button>(Resource.Id.btnGrattaSubito);
                 holder.backLayer = view.FindViewById<LinearLayout>(Resource.Id.backLayerGratta);
                 
-                ((TextView)(holder.lblEsito)).Text = String.Empty;
+                holder.lblEsito.Text = String.Empty;
 
                 // Converts bitmap widths to on-screen widths; the 20 px are taken off the label so
                 // it stays inside the scratch rectangle.
-                float wscale = ((float)this.imgW / (float)this.bitmapW);
-                ((TextView)(holder.lblEsito)).SetMaxWidth(Convert.ToInt32(this.rects[0].Width * wscale) - 20);
-                ((TextView)(holder.lblEsito)).SetWidth(Convert.ToInt32(this.rects[0].Width * wscale) - 20);
+                float wscale = ((float)this.imgW / this.bitmapW);
+                holder.lblEsito.SetMaxWidth(Convert.ToInt32(this.rects[0].Width * wscale) - 20);
+                holder.lblEsito.SetWidth(Convert.ToInt32(this.rects[0].Width * wscale) - 20);
                 
-                ViewGroup.LayoutParams layparams = ((View)(holder.imgGrattaVinci)).LayoutParameters;
-                layparams.Width = this.imgW;
-                layparams.Height = this.imgH;
-                ((View)(holder.imgGrattaVinci)).LayoutParameters = layparams;
+                ViewGroup.LayoutParams layoutParams = holder.imgGrattaVinci.LayoutParameters;
+                layoutParams.Width = this.imgW;
+                layoutParams.Height = this.imgH;
+                holder.imgGrattaVinci.LayoutParameters = layoutParams;
 
-                layparams = ((View)(holder.backLayer)).LayoutParameters;
-                layparams.Width = this.imgW;
+                layoutParams = holder.backLayer.LayoutParameters;
+                layoutParams.Width = this.imgW;
                 // The back layer is 6 px shorter and moved down 3 px so it sits inside the card
                 // image with an even margin.
-                layparams.Height = this.imgH - 6;
-                ((View)(holder.backLayer)).LayoutParameters = layparams;
-                ((View)(holder.backLayer)).SetY(3);
+                layoutParams.Height = this.imgH - 6;
+                holder.backLayer.LayoutParameters = layoutParams;
+                holder.backLayer.SetY(3);
 
-                ((View)(holder.btnGrattaSubito)).Visibility = ViewStates.Gone;
-                (((View)(holder.btnGrattaSubito))).Click += BtnGrattaSubito_Click; ;
+                holder.btnGrattaSubito.Visibility = ViewStates.Gone;
+                holder.btnGrattaSubito.Click += BtnGrattaSubito_Click;
                 
                 view.Tag = holder;
                 
@@ -233,14 +231,14 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             if (holder.imgGrattaVinci == this.curImage && this.curIdx != position)
             {
                 // il layout widget è la sua vista attiva, ma in realtà non è quella che sto costruendo
-                ((View)(holder.imgGrattaVinci)).SetOnTouchListener(null);
+                holder.imgGrattaVinci.SetOnTouchListener(null);
                 this.curImage = null;
             }
             else if (holder.imgGrattaVinci != this.curImage && this.curIdx == position)
             {
                 // il layout widget non è la sua vista attiva e in realtà è quella che costruisco
                 // devo attivarla
-                ((View)(holder.imgGrattaVinci)).SetOnTouchListener(this.ownerGaming);
+                holder.imgGrattaVinci.SetOnTouchListener(this.ownerGaming);
                 this.curImage = holder.imgGrattaVinci;
             }
 
@@ -248,23 +246,23 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 if (item.estrazione.vincita)
                 {
-                    ((TextView)(holder.lblEsito)).Text =
+                    holder.lblEsito.Text =
                         "HAI VINTO\n" +
                         item.estrazione.premioDescrizioneGiocata.ToUpper() + "\n" +
                         item.estrazione.premioValore.ToString("C0", System.Globalization.CultureInfo.CreateSpecificCulture("it-IT"));
                 }
                 else
                 {
-                    ((TextView)(holder.lblEsito)).Text = "NON HAI VINTO";
+                    holder.lblEsito.Text = "NON HAI VINTO";
                 }
-                ((TextView)(holder.lblEsito)).Invalidate();
-                ((TextView)(holder.lblEsito)).Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
-                float wscale = ((float)this.imgW / (float)this.bitmapW);
+                holder.lblEsito.Invalidate();
+                holder.lblEsito.Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                float wscale = ((float)this.imgW / this.bitmapW);
                 // Centre of the scratch rectangle in view coordinates, used to centre the result
                 // label vertically over it.
-                TPoint org = new TPoint(((View)(holder.imgGrattaVinci)).GetX() + (rects[0].MidX * wscale), ((View)(holder.imgGrattaVinci)).GetY() + (rects[0].MidY * wscale));
-                ((View)(holder.lblEsito)).SetY(Convert.ToSingle(org.Y - (((TextView)(holder.lblEsito)).MeasuredHeight / 2.0)));
-                ((View)(holder.lblEsito)).Invalidate();
+                TPoint rectCenter = new TPoint(holder.imgGrattaVinci.GetX() + (rects[0].MidX * wscale), holder.imgGrattaVinci.GetY() + (rects[0].MidY * wscale));
+                holder.lblEsito.SetY(Convert.ToSingle(rectCenter.Y - (holder.lblEsito.MeasuredHeight / 2.0)));
+                holder.lblEsito.Invalidate();
             }
 
             if (item.active)
@@ -274,24 +272,24 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 // in maniera asincrona devo lanciare la rigenerazione della gratta e vinci
                 this.CreateGrattaVinci(holder, item);
 
-                ((View)(holder.btnGrattaSubito)).Visibility = ViewStates.Visible;
-                ((TextView)holder.lblEsito).SetTextColor(ColorsManager.Nero().ToColor());
+                holder.btnGrattaSubito.Visibility = ViewStates.Visible;
+                holder.lblEsito.SetTextColor(ColorsManager.Nero().ToColor());
             }
             else
             {
-                ((View)(holder.btnGrattaSubito)).Visibility = ViewStates.Gone;
+                holder.btnGrattaSubito.Visibility = ViewStates.Gone;
                 // A card already played or scratched in this session shows its back image with the
                 // result text brought in front.
                 if (item.estrazione != null && (item.modified || item.estrazione.giocata))
                 {
                     holder.imgGrattaVinci.SetImageResource(Resource.Drawable.backgrattavincismd);
-                    ((TextView)holder.lblEsito).SetTextColor(ColorsManager.GrigioScuro().ToColor());
-                    ((View)(holder.lblEsito)).BringToFront();
+                    holder.lblEsito.SetTextColor(ColorsManager.GrigioScuro().ToColor());
+                    holder.lblEsito.BringToFront();
                 }
                 else
                 {
                     holder.imgGrattaVinci.SetImageResource(Resource.Drawable.grattavincismd);
-                    ((View)(holder.imgGrattaVinci)).BringToFront();
+                    holder.imgGrattaVinci.BringToFront();
                 }
             }
 
@@ -334,10 +332,10 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 AddHotSpot(holder);
             }
 
-            (curImage).SetOnTouchListener(ownerGaming);
+            curImage.SetOnTouchListener(ownerGaming);
 
             SetCurImageFromBytes();
-            (curImage).Invalidate();
+            curImage.Invalidate();
 
             item.modified = true;
         }
@@ -369,7 +367,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
                     // Ratio of decoded bitmap width to on-screen width; with a 674 px bitmap shown
                     // at 337 px it is 2.0.
-                    this.scaleFactor = ((double)this.bitmapW / (double)this.imgW);
+                    this.scaleFactor = ((double)this.bitmapW / this.imgW);
                 }
 
                 options = new BitmapFactory.Options();
@@ -388,20 +386,20 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         {
             await Task.Factory.StartNew(() =>
             {
-                byte[] imgdata = null;
+                byte[] pixels = null;
                 using (var buffer = Java.Nio.ByteBuffer.Allocate(this.Image.ByteCount))
                 {
                     this.Image.CopyPixelsToBuffer(buffer);
                     buffer.Rewind();
-                    imgdata = new byte[this.Image.ByteCount];
-                    buffer.Get(imgdata);
+                    pixels = new byte[this.Image.ByteCount];
+                    buffer.Get(pixels);
                 }
 
                 // Looks for solid rectangles of the pure green colour (0,255,0) in the decoded
                 // card; later code always takes rects[0] as the scratch area, so the card image
                 // must contain at least one such region.
-                this.rects = GraphicsUtils.FindRectsOnImage(imgdata, bitmapW, bitmapH, 4, 0, 255, 0, true);
-                imgdata = null;
+                this.rects = GraphicsUtils.FindRectsOnImage(pixels, bitmapW, bitmapH, 4, 0, 255, 0, true);
+                pixels = null;
             }).ContinueWith((t) =>
             {
             }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -413,9 +411,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             if (curImage == null)
                 return;
 
-            using (var bmpTest = BytesToBitmap(this.imgBytes, this.bitmapW, this.bitmapH))
+            using (var bitmap = BytesToBitmap(this.imgBytes, this.bitmapW, this.bitmapH))
             {
-                curImage.SetImageBitmap(bmpTest);
+                curImage.SetImageBitmap(bitmap);
             }
         }
 
@@ -424,17 +422,17 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             // Composes the card and the mask into one bitmap and keeps its raw pixels in imgBytes;
             // scratch gestures edit these bytes, so calling this again restores an unscratched
             // card.
-            using (var bmpTestInt = Bitmap.CreateBitmap(this.Image.Width, this.Image.Height, this.Image.GetConfig()))
+            using (var composed = Bitmap.CreateBitmap(this.Image.Width, this.Image.Height, this.Image.GetConfig()))
             {
-                Canvas canvasTestInt = new Canvas(bmpTestInt);
-                canvasTestInt.DrawBitmap(Image, new Matrix(), null);
-                canvasTestInt.DrawBitmap(this.MaskImage, 0, 0, null);
+                Canvas canvas = new Canvas(composed);
+                canvas.DrawBitmap(Image, new Matrix(), null);
+                canvas.DrawBitmap(this.MaskImage, 0, 0, null);
 
-                using (var buffer = Java.Nio.ByteBuffer.Allocate(bmpTestInt.ByteCount))
+                using (var buffer = Java.Nio.ByteBuffer.Allocate(composed.ByteCount))
                 {
-                    bmpTestInt.CopyPixelsToBuffer(buffer);
+                    composed.CopyPixelsToBuffer(buffer);
                     buffer.Rewind();
-                    this.imgBytes = new byte[bmpTestInt.ByteCount];
+                    this.imgBytes = new byte[composed.ByteCount];
                     buffer.Get(this.imgBytes);
                 }
             }
@@ -518,10 +516,10 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 hotspot.rect = rects[0];
                 // The label's on-screen offset from the image is multiplied by scaleFactor to map
                 // it into bitmap pixels, so the hotspot frame matches what GestureMove works on.
-                double X = Math.Round((double)((holder.lblEsito.GetX() - curImage.GetX()) * scaleFactor));
-                double Y = Math.Round((double)((holder.lblEsito.GetY() - curImage.GetY()) * scaleFactor));
-                double W = Math.Round((double)(holder.lblEsito.MeasuredWidth * scaleFactor));
-                double H = Math.Round((double)(holder.lblEsito.MeasuredHeight * scaleFactor));
+                double X = Math.Round((holder.lblEsito.GetX() - curImage.GetX()) * scaleFactor);
+                double Y = Math.Round((holder.lblEsito.GetY() - curImage.GetY()) * scaleFactor);
+                double W = Math.Round(holder.lblEsito.MeasuredWidth * scaleFactor);
+                double H = Math.Round(holder.lblEsito.MeasuredHeight * scaleFactor);
                 hotspot.Frame = new TRect(X, Y, W, H);
                 HotSpotList.Add(hotspot);
             }

@@ -18,11 +18,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         /// <summary>
         /// fontSize is accepted but not read here.
         /// </summary>
-        public HotSpot(Context ownerView, RelativeLayout layout,double fontSize)
+        public HotSpot(Context context, RelativeLayout layout,double fontSize)
         {
             this.layout = layout;
 
-            lbl = new TextView(ownerView);
+            lbl = new TextView(context);
 			ViewGroup.LayoutParams lp = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 			lbl.LayoutParameters = lp;
             lbl.TextAlignment = TextAlignment.Center;

@@ -67,7 +67,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             if (ownerController == null)
                 return null;
 
-            bool invokeRequired = false;
+            bool succeeded = false;
 
             var tcs = new TaskCompletionSource<ISpawnObject>();
 
@@ -87,17 +87,17 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 // Get blocks until Run has executed, so tcs has been completed before the task is
                 // returned, unless Run threw.
-                ISpawnObject obj = future.Get() as ISpawnObject;
+                future.Get();
 
-                invokeRequired = true;
+                succeeded = true;
             }
             catch (System.Exception ex)
             {
-                invokeRequired = false;
+                succeeded = false;
             }
 
             // Null when Get threw, so a failed UI-thread run gives no task.
-            if (invokeRequired)
+            if (succeeded)
                 return tcs.Task;
             else
                 return null;

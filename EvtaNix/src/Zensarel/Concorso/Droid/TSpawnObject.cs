@@ -61,10 +61,10 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 // Cancelling stops a running animation from firing its end action, and so Hide or
                 // OnFinish, after disposal.
-                if (currentVPA != null)
+                if (currentAnimator != null)
                 {
-                    currentVPA.Cancel();
-                    currentVPA.Dispose();
+                    currentAnimator.Cancel();
+                    currentAnimator.Dispose();
                 }
 
                 if (imageView != null)
@@ -82,14 +82,14 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
 
             // Fields are cleared even when the cleanup above threw.
-            currentVPA = null;
+            currentAnimator = null;
             imageView = null;
 
             ownerController = null;
             ownerView = null;
         }
 
-        ViewPropertyAnimator currentVPA;
+        ViewPropertyAnimator currentAnimator;
 
         public void Start()
         {
@@ -104,13 +104,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 {
                     if (imageView != null)
                     {
-                        currentVPA = imageView.Animate();
+                        currentAnimator = imageView.Animate();
 
-                        currentVPA.ScaleX(1.0f);
-                        currentVPA.ScaleY(1.0f);
+                        currentAnimator.ScaleX(1.0f);
+                        currentAnimator.ScaleY(1.0f);
                         // The end action chains the fade, so Hide starts only after the growth has
                         // finished.
-                        currentVPA.WithEndAction(new Java.Lang.Runnable(() => Hide()));
+                        currentAnimator.WithEndAction(new Java.Lang.Runnable(() => Hide()));
                     }
                 }
                 catch (Exception ex)
@@ -131,12 +131,12 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             try
             {
-                currentVPA = imageView.Animate();
+                currentAnimator = imageView.Animate();
 
-                currentVPA.Alpha(0.0f);
-                currentVPA.SetStartDelay(1000);
-                currentVPA.SetDuration(500);
-                currentVPA.WithEndAction(new Java.Lang.Runnable(() =>
+                currentAnimator.Alpha(0.0f);
+                currentAnimator.SetStartDelay(1000);
+                currentAnimator.SetDuration(500);
+                currentAnimator.WithEndAction(new Java.Lang.Runnable(() =>
                 {
                     // The handler in TSpawnDelegate disposes this object, so nothing may touch it
                     // after this call.
