@@ -297,13 +297,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		/// <summary>
 		/// Shows the alert.
 		/// </summary>
-		/// <param name="s">Message.</param>
+		/// <param name="message">Message.</param>
 		/// <param name="tag">Tag.</param>
-		public void ShowAlert(string s, string tag)
+		public void ShowAlert(string message, string tag)
 		{
 			Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(Activity);
 			alert.SetTitle(Resource.String.info);
-			alert.SetMessage(s);
+			alert.SetMessage(message);
 
 			// The OK button has no handler, and OnAlertDismiss is never called from here, so the
 			// tag is unused.

@@ -32,8 +32,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         protected PageControllerBase OwnerActivity;
         InitTask initTask;
-        protected Android.Widget.FrameLayout list_container_id;
-        protected Android.Widget.LinearLayout progress_container_id;
+        protected Android.Widget.FrameLayout listContainer;
+        protected Android.Widget.LinearLayout progressContainer;
         protected Android.Widget.ListView ownerListView;
         protected bool Resumed;
 
@@ -75,7 +75,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         public virtual void DisposeEx()
         {
             OwnerActivity = null;
-            progress_container_id = null;
+            progressContainer = null;
             ownerListView = null;
         }
 
@@ -97,26 +97,24 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View view = inflater.Inflate(Resource.Layout.pager_list_fragment, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.pager_list_fragment, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
-            list_container_id = view.FindViewById<FrameLayout>(Resource.Id.list_container_id);
-            progress_container_id = view.FindViewById<LinearLayout>(Resource.Id.progress_container_id);
+            listContainer = view.FindViewById<FrameLayout>(Resource.Id.list_container_id);
+            progressContainer = view.FindViewById<LinearLayout>(Resource.Id.progress_container_id);
             ownerListView = view.FindViewById<ListView>(Android.Resource.Id.List);
 
-            list_container_id.Visibility = ViewStates.Gone;
-            progress_container_id.Visibility = ViewStates.Visible;
+            listContainer.Visibility = ViewStates.Gone;
+            progressContainer.Visibility = ViewStates.Visible;
 
             base.OnViewCreated(view, savedInstanceState);
         }
 
         void GlobalLayout(object sender, EventArgs e)
         {
-            var observer = ownerListView.ViewTreeObserver;
-            observer.GlobalLayout -= GlobalLayout;
+            ownerListView.ViewTreeObserver.GlobalLayout -= GlobalLayout;
             // Same condition as OnResume: reload on first show or when the previous load never
             // finished.
             if (!Resumed || initTask != null)
@@ -136,8 +134,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             ListView.ItemsCanFocus = false;
             ListView.DescendantFocusability = DescendantFocusability.BeforeDescendants;
             ListView.SetSelector(Resource.Drawable.selector_concorso);
-            ColorDrawable colorDrawable = new ColorDrawable(ColorsManager.BluScuroScuro().ToColor());
-            ListView.Divider = colorDrawable;
+            ListView.Divider = new ColorDrawable(ColorsManager.BluScuroScuro().ToColor());
             ListView.DividerHeight = 4;
         }
 
@@ -173,8 +170,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 initTask.Cancel(true);
             }
 
-            list_container_id.Visibility = ViewStates.Gone;
-            progress_container_id.Visibility = ViewStates.Visible;
+            listContainer.Visibility = ViewStates.Gone;
+            progressContainer.Visibility = ViewStates.Visible;
 
             CreateAdapter();
         }
@@ -182,8 +179,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         private void CreateAdapter()
         {
             initTask = new InitTask(this);
-            string[] args = new string[] { };
-            initTask.Execute(args);
+            initTask.Execute(new string[] { });
         }
 
         public virtual bool CreateList()
@@ -195,8 +191,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         {
             try
             {
-                list_container_id.Visibility = ViewStates.Visible;
-                progress_container_id.Visibility = ViewStates.Gone;
+                listContainer.Visibility = ViewStates.Visible;
+                progressContainer.Visibility = ViewStates.Gone;
                 // Clearing initTask marks the load as done, so OnResume no longer reloads.
                 initTask.DisposeEx();
                 initTask = null;
@@ -290,9 +286,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             public void Execute(string[] args = null)
             {
-                var yourResult = RunInBackground(args);
-
-                OnPostExecute(yourResult);
+                OnPostExecute(RunInBackground(args));
             }
 
             /// <summary>
@@ -325,7 +319,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 }
             }
 
-            protected bool RunInBackground(string[] arg0)
+            protected bool RunInBackground(string[] args)
             {
                 if (IsCancelled) { return false; }
 

@@ -116,8 +116,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			base.SendData<T>();
 			if (typeof(T) == typeof(WSScontrino))
 			{
-				var newData = ConcorsoApp.concorsoManager.GetJsonFromCurScontrino();
-				ApplicationManagerBase.ScontrinoSend(newData, this);
+				ApplicationManagerBase.ScontrinoSend(ConcorsoApp.concorsoManager.GetJsonFromCurScontrino(), this);
 			}
 		}
 
@@ -139,11 +138,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			if (error != null)
 			{
-				// For 400 and 409, setting WSRequestsTries to 3 before the base call stops the
+				// For 400 and 409, using up WSRequestsTries before the base call stops the
 				// request from being retried.
 				if (error.status_code == 400 || error.status_code == 409) //codice duplicato e mancanza di servizio
 				{
-					WSRequestsTries = 3;
+					WSRequestsTries = ApplicationManagerBase.WS_MAXREQUESTTRIES;
 				}	
 			}
 			base.ResponseError<T>(error, showError, tag);

@@ -107,7 +107,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         {
             base.SetEvents();
 
-            btnGioca.Click += Button_Click;
+            btnGioca.Click += BtnGioca_Click;
             btnMenu.Click += MenuButton_Click;
         }
 
@@ -115,7 +115,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         {
             base.UnsetEvents();
 
-            btnGioca.Click -= Button_Click;
+            btnGioca.Click -= BtnGioca_Click;
             btnMenu.Click -= MenuButton_Click;
         }
 
@@ -153,7 +153,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         #region eventi
 
-        private void Button_Click(object sender, System.EventArgs e)
+        private void BtnGioca_Click(object sender, System.EventArgs e)
         {
             if (ApplicationManagerBase.IsLogged)
             {
@@ -301,7 +301,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 // After the third failed attempt the service check gives up and shows the
                 // no-service screen; errors from this request are never shown as alerts.
-                if (WSRequestsTries == 3)
+                if (WSRequestsTries == ApplicationManagerBase.WS_MAXREQUESTTRIES)
                 {
                     ApplicationManager.SetState(ApplicationStates.NoService, this);
                 }
@@ -310,7 +310,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             else
             {
                 // Once the data request has used its retries, a press of Play no longer waits for it.
-                if (typeof(T) == typeof(WSRecuperaDati) && WSRequestsTries == 3)
+                if (typeof(T) == typeof(WSRecuperaDati) && WSRequestsTries == ApplicationManagerBase.WS_MAXREQUESTTRIES)
                     btnGiocaPressed = false;
                 showError = true;
             }

@@ -41,8 +41,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View view = inflater.Inflate(Resource.Layout.menu_layout, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.menu_layout, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -177,10 +176,10 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
             else
             {
-                using (Bundle b = new Bundle())
+                using (Bundle extras = new Bundle())
                 {
-                    b.PutBoolean("Gaming", true);
-                    ApplicationManager.SetState(Libs.Shared.ApplicationStates.Login, Activity, b);
+                    extras.PutBoolean("Gaming", true);
+                    ApplicationManager.SetState(Libs.Shared.ApplicationStates.Login, Activity, extras);
                 }
             }
         }
@@ -233,11 +232,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 // The privacy page opens read-only, with no acceptance check and not as part of a
                 // play.
-                using (Bundle b = new Bundle())
+                using (Bundle extras = new Bundle())
                 {
-                    b.PutBoolean("gaming", false);
-                    b.PutBoolean("enableCheck", false);
-                    ApplicationManager.SetState(Libs.Shared.ApplicationStates.Privacy, Activity, b);
+                    extras.PutBoolean("gaming", false);
+                    extras.PutBoolean("enableCheck", false);
+                    ApplicationManager.SetState(Libs.Shared.ApplicationStates.Privacy, Activity, extras);
                 }
             }
             else

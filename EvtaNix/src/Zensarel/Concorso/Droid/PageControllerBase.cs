@@ -338,7 +338,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         /// </summary>
         public virtual void ResponseError<T>(WSErrorModel error, bool showError = true, string tag = "") where T: IWSInfoEntity
         {
-            if (WSRequestsTries < 3)
+            if (WSRequestsTries < ApplicationManagerBase.WS_MAXREQUESTTRIES)
             {
                 WSRequestsTries++;
 
@@ -541,7 +541,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         /// Hides the loader first, so an alert never sits under a spinner. Not cancelable, so
         /// OnAlertDismiss with the tag runs only from the OK button.
         /// </summary>
-        public void ShowAlert(string s, string tag = "")
+        public void ShowAlert(string message, string tag = "")
         {
 			HideLoader();
 
@@ -549,7 +549,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             {
                 Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
                 alert.SetTitle(EvtaNix.Zensarel.Concorso.Droid.Resource.String.app_name);
-                alert.SetMessage(s);
+                alert.SetMessage(message);
                 alert.SetPositiveButton(EvtaNix.Zensarel.Concorso.Droid.Resource.String.ok, (sender, e) => 
                 {
                     OnAlertDismiss(tag);
@@ -571,13 +571,13 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		
 		}
 
-		public void ShowMessage(string s, EventHandler<DialogClickEventArgs> dialogClickCallback = null)
+		public void ShowMessage(string message, EventHandler<DialogClickEventArgs> dialogClickCallback = null)
 		{
             try
             {
                 Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
                 alert.SetTitle(EvtaNix.Zensarel.Concorso.Droid.Resource.String.app_name);
-                alert.SetMessage(s);
+                alert.SetMessage(message);
                 alert.SetPositiveButton(EvtaNix.Zensarel.Concorso.Droid.Resource.String.ok, dialogClickCallback);
                 Android.App.AlertDialog dialog = alert.Create();
                 dialog.Show();

@@ -135,8 +135,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			if (privacyViewFragment == null)
 			{
 				ShowAlert (GetString (Resource.String.msgGenericErr), "privacyViewFragment");
-				var ex = new SystemException ("privacyViewFragment == null");
-				Xamarin.Insights.Report (ex);
+				Xamarin.Insights.Report (new SystemException ("privacyViewFragment == null"));
 				return;
 			}
 			if (EnableCheck && !privacyViewFragment.Checked)

@@ -146,9 +146,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 		void ShowRegolamento()
 		{
-			string strParagraph = "font-size:16.0px;";
+			string paragraphStyle = "font-size:16.0px;";
 
-			string startText = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><html><head><meta http-equiv=\"content-type\" content=\"text/html; charset=utf-8\" /></head><body><div><p style=\"padding:20px 20px 20px 20px; background-color:#EFEFEF; color:#004d97; text-align:justify; " + strParagraph + " font-family:Arial\">";
+			string startText = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><html><head><meta http-equiv=\"content-type\" content=\"text/html; charset=utf-8\" /></head><body><div><p style=\"padding:20px 20px 20px 20px; background-color:#EFEFEF; color:#004d97; text-align:justify; " + paragraphStyle + " font-family:Arial\">";
 			string endText = "</body></html>";
 
 			var body = ConcorsoManager.TestoRegolamento;

@@ -29,11 +29,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		{
 			base.Initialize();
 
-			Bundle b = new Bundle();
+			Bundle extras = new Bundle();
 			// "toInit" asks Home to run first-start setup.
-			b.PutBoolean("toInit", true);
+			extras.PutBoolean("toInit", true);
 
-			ApplicationManager.SetState(EvtaNix.Libs.Shared.ApplicationStates.Home, this, b);
+			ApplicationManager.SetState(EvtaNix.Libs.Shared.ApplicationStates.Home, this, extras);
 
 			// Replaces the default transition with a fade into the next screen.
 			this.OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.fade_out);

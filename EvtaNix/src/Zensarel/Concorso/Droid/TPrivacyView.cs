@@ -22,7 +22,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		/// </summary>
 		private const string E_HTMLTEXT = "HtmlText";
 
-		private WebView textView;
+		private WebView webView;
 		private ScrollView scrollView;
 		private CheckBox checkBox;
 
@@ -70,10 +70,10 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 			view.SetBackgroundColor(EvtaNix.Utils.ColorsManager.Bianco().ToColor());
 
-			textView = view.FindViewById<WebView>(Resource.Id.txtControllerHtml);
+			webView = view.FindViewById<WebView>(Resource.Id.txtControllerHtml);
 			checkBox = view.FindViewById<CheckBox>(Resource.Id.checkboxPrivacy);
 			scrollView = view.FindViewById<ScrollView>(Resource.Id.txtControllerScroll);
-			textView.DrawingCacheBackgroundColor = EvtaNix.Utils.ColorsManager.Bianco().ToColor();
+			webView.DrawingCacheBackgroundColor = EvtaNix.Utils.ColorsManager.Bianco().ToColor();
 			scrollView.SmoothScrollingEnabled = true;
 
 			if (!EnableCheckBox)
@@ -94,7 +94,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		/// </summary>
 		public void DisposeEx()
 		{
-			textView = null;
+			webView = null;
 			checkBox = null;
 			scrollView = null;
 		}
@@ -116,7 +116,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			try
 			{
 				// The MIME type carries the charset, so accented text displays correctly.
-				textView.LoadData(htmlText, "text/html; charset=utf-8", "UTF-8");
+				webView.LoadData(htmlText, "text/html; charset=utf-8", "UTF-8");
 			}
 			catch (Exception ex) 
 			{
