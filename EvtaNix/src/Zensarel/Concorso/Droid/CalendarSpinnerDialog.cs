@@ -112,8 +112,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate (Resource.Layout.calendarSpinnerDialog, container, false);
-			return view;
+			return inflater.Inflate (Resource.Layout.calendarSpinnerDialog, container, false);
 		}
 
 		 public override void OnViewCreated (View view, Bundle savedInstanceState)

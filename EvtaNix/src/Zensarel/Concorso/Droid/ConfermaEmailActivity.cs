@@ -46,18 +46,18 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 			// The italic span is added only inside the bold branch, so without an e-mail address
 			// 'Spam' stays plain.
-			int start = txt.IndexOf(" 'Spam' ", System.StringComparison.InvariantCultureIgnoreCase);
+			int startSpam = txt.IndexOf(" 'Spam' ", System.StringComparison.InvariantCultureIgnoreCase);
 
 			if(startEMail != -1)
 			{
-				using (var s = new SpannableString(txt))
+				using (var styledText = new SpannableString(txt))
 				{
-					s.SetSpan(new StyleSpan(TypefaceStyle.Bold), startEMail, startEMail + (" (" + ApplicationManagerBase.EMail + ") ").Length, SpanTypes.ExclusiveExclusive);
-					if(start != -1)
+					styledText.SetSpan(new StyleSpan(TypefaceStyle.Bold), startEMail, startEMail + (" (" + ApplicationManagerBase.EMail + ") ").Length, SpanTypes.ExclusiveExclusive);
+					if(startSpam != -1)
 					{
-						s.SetSpan(new StyleSpan(TypefaceStyle.Italic), start, start + " 'Spam' ".Length, SpanTypes.ExclusiveInclusive);
+						styledText.SetSpan(new StyleSpan(TypefaceStyle.Italic), startSpam, startSpam + " 'Spam' ".Length, SpanTypes.ExclusiveInclusive);
 					}
-					lblDesc.TextFormatted = s;
+					lblDesc.TextFormatted = styledText;
 				}
 			}
 			else

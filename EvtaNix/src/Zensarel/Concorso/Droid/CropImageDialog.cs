@@ -130,8 +130,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			// The image is decoded at full size on every start, with no sampling.
 			if(!string.IsNullOrEmpty(imgPath))
 			{
-				Bitmap b = BitmapFactory.DecodeFile(imgPath);
-				cropView.SetImageBitmap(b);
+				Bitmap bitmap = BitmapFactory.DecodeFile(imgPath);
+				cropView.SetImageBitmap(bitmap);
 				cropView.Invalidate();
 			}
 		}
@@ -152,11 +152,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		/// </summary>
 		void BtnCrop_Click(object sender, EventArgs e)
 		{
-			Bitmap b = cropView.Crop();
+			Bitmap croppedBitmap = cropView.Crop();
 
 			if (OnCrop != null)
 			{
-				OnCrop(this, new CropImageDialogEventArgs { bitmap = b });
+				OnCrop(this, new CropImageDialogEventArgs { bitmap = croppedBitmap });
 			}
 
 			// Dismiss runs after the callback, so the listener gets the bitmap while the dialog is

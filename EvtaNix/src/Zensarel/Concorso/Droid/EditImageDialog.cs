@@ -40,9 +40,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		public static EditImageDialog NewInstance()
 		{
 			
-			EditImageDialog image = new EditImageDialog();
-
-			return image;
+			return new EditImageDialog();
 		}
 
 		public override void OnCreate(Bundle savedInstanceState)

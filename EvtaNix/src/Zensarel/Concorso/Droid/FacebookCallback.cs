@@ -16,11 +16,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		public Action<FacebookException> HandleError { get; set; }
 		public Action<LoginResult> HandleSuccess { get; set; }
 
-		public virtual void OnSuccess(Java.Lang.Object p0)
+		public virtual void OnSuccess(Java.Lang.Object result)
 		{
 			// The result arrives as a plain Java object and needs a JNI cast, since a C# cast
 			// would fail.
-			HandleSuccess?.Invoke(p0.JavaCast<LoginResult>());
+			HandleSuccess?.Invoke(result.JavaCast<LoginResult>());
 		}
 
 		public void OnCancel()
@@ -28,9 +28,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			HandleCancel?.Invoke();
 		}
 
-		public void OnError(FacebookException p0)
+		public void OnError(FacebookException error)
 		{
-			HandleError?.Invoke(p0);
+			HandleError?.Invoke(error);
 		}
 	}
 }

@@ -72,9 +72,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             callbackManager = CallbackManagerFactory.Create();
             facebookCallback = new FacebookCallback<LoginResult>
             {
-                HandleSuccess = (obj) => {
+                HandleSuccess = (result) => {
                     fromFacebook = true;
-                    accessToken = obj.AccessToken;
+                    accessToken = result.AccessToken;
                     ShowLoader(null, false);
                     // Facebook users are looked up by their Facebook user id instead of e-mail;
                     // OnNewUser then routes them to FacebookRegistration because fromFacebook was
@@ -84,7 +84,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 HandleCancel = () => {
                     ShowAlert(GetString(Resource.String.ALERT_ERR_LOGIN), null);
                 },
-                HandleError = (obj) => {
+                HandleError = (error) => {
                     ShowAlert(GetString(Resource.String.ALERT_ERR_LOGIN), null);
                 }
             };
@@ -94,8 +94,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             var lp = btnFacebook.LayoutParameters;
             // Converts 50 dp to pixels so the Facebook button keeps the same physical height on
             // every screen; at density 2.0 this gives 100 px.
-            var dp = System.Convert.ToInt32(50 * Application.Resources.DisplayMetrics.Density);
-			lp.Height = dp;
+			lp.Height = System.Convert.ToInt32(50 * Application.Resources.DisplayMetrics.Density);
 			btnFacebook.LayoutParameters = lp;
         }
 
@@ -282,9 +281,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 this.Dispose();
             }
 
-            protected override void OnCurrentProfileChanged(Profile p0, Profile p1)
+            protected override void OnCurrentProfileChanged(Profile oldProfile, Profile currentProfile)
             {
-                owner.SetProfile(p1);
+                owner.SetProfile(currentProfile);
                 // Tracking stops after the first change, so SetProfile runs once per tracker.
                 StopTracking();
             }
@@ -385,9 +384,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
         public override void ResponseError<T>(WSErrorModel error, bool showError = true, string tag = "")
 		{
-            // Resets the retry counter before the base class handles the error, so each new login
-            // attempt starts from a full count of 3.
-            WSRequestsTries = 3;
+            // Marks the retries as used up, so the base class does not resend a failed login and
+            // handles the error at once.
+            WSRequestsTries = ApplicationManagerBase.WS_MAXREQUESTTRIES;
 
             base.ResponseError<T>(error, showError, tag);
 		}
@@ -417,7 +416,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 using(var bmp = Android.Graphics.BitmapFactory.DecodeByteArray(imgBytes, 0, imgBytes.Length))
                 {
                     // Profile pictures are always stored at 256x256, whatever size was downloaded.
-                    using(var resizedBmp = Bitmap.CreateScaledBitmap(bmp, 256, 256, true))
+                    using(var resizedBmp = Bitmap.CreateScaledBitmap(bmp, ApplicationManagerBase.IMG_LOCALSIZE, ApplicationManagerBase.IMG_LOCALSIZE, true))
                     {
                         imgBytes = DroidUtils.GetBytesFromBitmap(resizedBmp);
 

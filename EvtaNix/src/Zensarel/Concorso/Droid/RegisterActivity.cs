@@ -76,9 +76,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             callbackManager = CallbackManagerFactory.Create();
             facebookCallback = new FacebookCallback<LoginResult>
             {
-                HandleSuccess = obj =>
+                HandleSuccess = result =>
                 {
-                    accessToken = obj.AccessToken;
+                    accessToken = result.AccessToken;
                     // The login result can arrive before the profile is loaded; in that case a
                     // tracker waits for the profile and SetProfile finishes the flow, so this
                     // branch returns without calling LoginFacebook.
@@ -105,7 +105,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     ApplicationManagerBase.Nome = Xamarin.Facebook.Profile.CurrentProfile.FirstName;
                     ApplicationManagerBase.Cognome = Xamarin.Facebook.Profile.CurrentProfile.LastName;
 
-                    ApplicationManager.LoginFacebook(obj.AccessToken, true, (sender, e) =>
+                    ApplicationManager.LoginFacebook(result.AccessToken, true, (sender, e) =>
                     {
                         if (e.inError)
                         {
@@ -142,7 +142,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                 {
                     ShowAlert(GetString(Resource.String.alert_changes_not_saved), null);
                 },
-                HandleError = obj =>
+                HandleError = error =>
                 {
                     ShowAlert(GetString(Resource.String.alert_changes_not_saved), null);
                 }
@@ -432,12 +432,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             }
 
             /// <summary>
-            /// p1 is the new current profile; tracking stops after the first change so SetProfile
-            /// runs only once per login.
+            /// Tracking stops after the first change so SetProfile runs only once per login.
             /// </summary>
-            protected override void OnCurrentProfileChanged(Xamarin.Facebook.Profile p0, Xamarin.Facebook.Profile p1)
+            protected override void OnCurrentProfileChanged(Xamarin.Facebook.Profile oldProfile, Xamarin.Facebook.Profile currentProfile)
             {
-                owner.SetProfile(p1);
+                owner.SetProfile(currentProfile);
                 this.StopTracking();
             }
         }

@@ -71,12 +71,12 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 			// The bundle is disposed once SetState returns, so its values must be read during that
 			// call.
-			using (var b = new Bundle())
+			using (var extras = new Bundle())
 			{
 				// Tells Home to open its menu at once after logout.
-				b.PutBoolean("openMenuOnStartUp", true);
+				extras.PutBoolean("openMenuOnStartUp", true);
 
-				ApplicationManager.SetState(ApplicationStates.Home, this, b);
+				ApplicationManager.SetState(ApplicationStates.Home, this, extras);
 			}
 		}
 

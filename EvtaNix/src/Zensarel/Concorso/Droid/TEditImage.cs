@@ -45,9 +45,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				return;
 			}
 
-			using (var bitmap1 = BitmapFactory.DecodeStream(fs))
+			using (var bitmap = BitmapFactory.DecodeStream(fs))
 			{
-				var roundedDrawable = RoundedBitmapDrawableFactory.Create(context.Resources, bitmap1);
+				var roundedDrawable = RoundedBitmapDrawableFactory.Create(context.Resources, bitmap);
 				roundedDrawable.Circular = true;
 				imgProfile.SetImageDrawable(roundedDrawable);
 				imgProfile.Invalidate();
@@ -80,11 +80,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			if (e.bitmap == null)
 				return;
 			
-			using (Bitmap bp1 = Bitmap.CreateScaledBitmap(e.bitmap, 512, 512, true))
+			using (Bitmap scaledBitmap = Bitmap.CreateScaledBitmap(e.bitmap, ApplicationManager.IMG_SERVERSIZE, ApplicationManager.IMG_SERVERSIZE, true))
 			{
 				using (var ms = new System.IO.MemoryStream())
 				{
-					bp1.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+					scaledBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
 					imgBytes = ms.ToArray();
 				}
                 context.SendData<WSEditImage>();
@@ -96,11 +96,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             byte[] returnImageBytes = null;
 			using (var bitmap = BitmapFactory.DecodeByteArray(imgBytes, 0, imgBytes.Length))
 			{
-				using (Bitmap bp1 = Bitmap.CreateScaledBitmap(bitmap, 512, 512, true))
+				using (Bitmap scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, ApplicationManager.IMG_SERVERSIZE, ApplicationManager.IMG_SERVERSIZE, true))
 				{
 					using (var ms = new System.IO.MemoryStream())
 					{
-						bp1.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+						scaledBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
 						returnImageBytes = ms.ToArray();
 					}
 				}
@@ -126,11 +126,11 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				{
 					using (var bitmap = BitmapFactory.DecodeByteArray(imgBytes, 0, imgBytes.Length))
 					{
-						using (Bitmap bp1 = Bitmap.CreateScaledBitmap(bitmap, 256, 256, true))
+						using (Bitmap scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, ApplicationManager.IMG_LOCALSIZE, ApplicationManager.IMG_LOCALSIZE, true))
 						{
 							// imgBytes is replaced by the 256×256 version, so a later upload sends
 							// the smaller picture.
-							imgBytes = DroidUtils.GetBytesFromBitmap(bp1);
+							imgBytes = DroidUtils.GetBytesFromBitmap(scaledBitmap);
 
 							if (!string.IsNullOrEmpty(tempFilePath) && File.Exists(tempFilePath))
 								File.Delete(tempFilePath);
@@ -153,7 +153,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 							{
 								try
 								{
-									bp1.Compress(Bitmap.CompressFormat.Png, 100, os);
+									scaledBitmap.Compress(Bitmap.CompressFormat.Png, 100, os);
 									os.Flush();
 									os.Close();
 								}
@@ -166,7 +166,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 							if (imgProfile != null)
 							{
-								roundDrawable = RoundedBitmapDrawableFactory.Create(context.Resources, (Bitmap)bp1);
+								roundDrawable = RoundedBitmapDrawableFactory.Create(context.Resources, scaledBitmap);
 								roundDrawable.Circular = true;
 							}
 
@@ -225,32 +225,32 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				// 1024×768 becomes 682×512 with offsetX 85.
 				if (originalWidth >= originalHeight)
 				{
-					height = 512;
+					height = ApplicationManager.IMG_SERVERSIZE;
 					// Integer division happens before Convert. A zero height leads to a
 					// divide-by-zero exception here, outside the try blocks.
-					width = Convert.ToInt32(originalWidth * 512 / originalHeight);
-					offsetX = Convert.ToInt32((width - 512) / 2f);
+					width = Convert.ToInt32(originalWidth * ApplicationManager.IMG_SERVERSIZE / originalHeight);
+					offsetX = Convert.ToInt32((width - ApplicationManager.IMG_SERVERSIZE) / 2f);
 					offsetY = 0;
 				}
 				else
 				{
-					width = 512;
-					height = Convert.ToInt32(originalHeight * 512 / originalWidth);
+					width = ApplicationManager.IMG_SERVERSIZE;
+					height = Convert.ToInt32(originalHeight * ApplicationManager.IMG_SERVERSIZE / originalWidth);
 					offsetX = 0;
-					offsetY = Convert.ToInt32((height - 512) / 2f);
+					offsetY = Convert.ToInt32((height - ApplicationManager.IMG_SERVERSIZE) / 2f);
 				}
 
 				try
 				{
 					using (var bitmap = BitmapFactory.DecodeByteArray(byteArray, 0, byteArray.Length))
 					{
-						using (var bmRes = Bitmap.CreateScaledBitmap(bitmap, width, height, true))
+						using (var scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, width, height, true))
 						{
-							using (var bmRed = Bitmap.CreateBitmap(bmRes, offsetX, offsetY, 512, 512))
+							using (var croppedBitmap = Bitmap.CreateBitmap(scaledBitmap, offsetX, offsetY, ApplicationManager.IMG_SERVERSIZE, ApplicationManager.IMG_SERVERSIZE))
 							{
 								using (var ms = new System.IO.MemoryStream())
 								{
-									bmRed.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+									croppedBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
 									imgBytes = ms.ToArray();
 								}
 							}
