@@ -120,7 +120,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			
 			DateTime dt = new DateTime();
 
-			TDateTime tdt = GetDateFormLabel();
+			TDateTime tdt = GetDateFromLabel();
 
 			if (tdt != null)
 			{
@@ -167,7 +167,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			if(typeof(T) == typeof(EvtaNix.bl.WSValidazioneDati))
 			{
 				// BtnAvanti_Click checks only for empty text; unparsable text returns null here.
-				TDateTime dataScontrino = GetDateFormLabel();
+				TDateTime dataScontrino = GetDateFromLabel();
 
 				ConcorsoApp.concorsoManager.SetScontrinoDate(dataScontrino.dateTime);
 
@@ -187,7 +187,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			}
 		}
 
-		private TDateTime GetDateFormLabel()
+		private TDateTime GetDateFromLabel()
 		{
 			string[] formats = new string[] { "dd/MM/yyyy" };
 

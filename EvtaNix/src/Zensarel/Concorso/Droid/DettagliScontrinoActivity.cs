@@ -246,8 +246,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		}
 		public static DettagliScontrinoFragment NewInstance()
 		{
-			DettagliScontrinoFragment fragment = new DettagliScontrinoFragment();
-			return fragment;
+			return new DettagliScontrinoFragment();
 		}
 		#endregion
 
@@ -265,9 +264,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
 			Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate(Resource.Layout.fragmentdettagliscontrino,
+			return inflater.Inflate(Resource.Layout.fragmentdettagliscontrino,
 				container, false);
-			return view;
 		}
 
 		public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -350,8 +348,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			String s2 = scontrino.codControllo.Substring(8, 3);
 			String s3 = scontrino.codControllo.Substring(11, 3);
 
-			String s = "*" + s0 + " " + s1 + "/" + s2 + "/" + s3;
-			lblCodScontrino.Text = s;
+			lblCodScontrino.Text = "*" + s0 + " " + s1 + "/" + s2 + "/" + s3;
 
 			//data scontrino
 			TDateTime fDataAcquisto;
@@ -469,41 +466,41 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 		private void SetDataGiocata(TScontrino scontrino)
 		{
 			lblDataGiocata.Visibility = ViewStates.Visible;
-			TDateTime fDataAcquisto = null;
+			TDateTime fDataGiocata = null;
 			if (!String.IsNullOrEmpty(scontrino.dataPrimaGiocata))
 			{
 				// The first play timestamp includes the time, in the form "yyyy-MM-dd HH:mm:ss",
 				// unlike the receipt date.
-				fDataAcquisto = ValidateUtils.TDateTimeFromString(scontrino.dataPrimaGiocata, new String[] { "yyyy-MM-dd HH:mm:ss" });
+				fDataGiocata = ValidateUtils.TDateTimeFromString(scontrino.dataPrimaGiocata, new String[] { "yyyy-MM-dd HH:mm:ss" });
 			}
-			string strNull = string.Empty;
-			if (fDataAcquisto == null)
+			string prefix = string.Empty;
+			if (fDataGiocata == null)
 			{
-				strNull = "Nessuna giocata effettuata";
+				prefix = "Nessuna giocata effettuata";
 			}
 			else
 			{
-				strNull = "Giocato il ";
+				prefix = "Giocato il ";
 			}
 			string txtData = string.Empty;
 
-			if (fDataAcquisto != null)
+			if (fDataGiocata != null)
 			{
-				String dataGiocatastr = ValidateUtils.DateToString(fDataAcquisto.dateTime, '/', true, false);
-				txtData = strNull + dataGiocatastr;
+				String dataGiocatastr = ValidateUtils.DateToString(fDataGiocata.dateTime, '/', true, false);
+				txtData = prefix + dataGiocatastr;
 				// The date follows the prefix, so the bold span starts right after it; the search
 				// finds that same position.
 				int startIdx = txtData.IndexOf(dataGiocatastr, System.StringComparison.CurrentCultureIgnoreCase);
 				using (var text = new SpannableString(txtData))
 				{
-					text.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Italic), 0, strNull.Length, SpanTypes.ExclusiveExclusive);
+					text.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Italic), 0, prefix.Length, SpanTypes.ExclusiveExclusive);
 					text.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Bold), startIdx, startIdx + dataGiocatastr.Length, SpanTypes.ExclusiveExclusive);
 					lblDataGiocata.TextFormatted = text;
 				}
 			}
 			else
 			{
-				txtData = strNull;
+				txtData = prefix;
 				using (var text = new SpannableString(txtData))
 				{
 					text.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Italic), 0, txtData.Length, SpanTypes.ExclusiveExclusive);

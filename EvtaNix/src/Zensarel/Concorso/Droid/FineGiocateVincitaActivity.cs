@@ -42,7 +42,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			premiListContainer = FindViewById<LinearLayout>(Resource.Id.premiListContainer);
 
 			//Sgorli le altezze così
-			var g = ConcorsoApp.concorsoManager.curScontrino;
+			var scontrino = ConcorsoApp.concorsoManager.curScontrino;
 
 			// The container is sized to the won plays only: 48 dp per row plus a 4 dp gap, e.g. 3
 			// wins give 156 dp, 468 px at density 3. No wins gives zero height.
@@ -51,9 +51,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
 			int finalHeight = 0;
 
-			for (int i = 0; i < g.giocate.Count; i++)
+			for (int i = 0; i < scontrino.giocate.Count; i++)
 			{
-				if (g.giocate[i].vincita)
+				if (scontrino.giocate[i].vincita)
 					finalHeight += heightListItem + distHeightItem;
 			}
 

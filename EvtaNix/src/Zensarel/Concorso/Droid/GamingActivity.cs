@@ -236,7 +236,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
             if (gaming == null || gaming.curImage == null)
                 return false;
 
-            float rasProcent;
+            float coveredPercent;
 
             TPoint curP = new TPoint(e.GetX(), e.GetY());
             // Screen coordinates are scaled into the image's pixel space before scratching.
@@ -244,7 +244,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             // Brush radius is 20 dp converted to pixels, so the stroke keeps the same physical
             // size on every density.
-            var r=20 * ((Context)Application).Resources.DisplayMetrics.Density;
+            var brushRadius=20 * Application.Resources.DisplayMetrics.Density;
 
             switch (e.Action)
             {
@@ -262,16 +262,16 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     // time.
                     ConcorsoApp.audioManager.StartPlayerFromAssets(GetGrattataFX(), true, true);
 
-                    gaming.GestureMove(startP, coord, r);
+                    gaming.GestureMove(startP, coord, brushRadius);
 
                     // Each move scratches the segment from the previous point, so the start point
                     // advances.
                     startP = coord;
 
-                    rasProcent = RemovedPointsPercentage(0);
+                    coveredPercent = CoveredPointsPercentage(0);
                     // Once 10% or less of the first hot spot is still covered, the result is shown
                     // without waiting for the timers.
-                    if (rasProcent <= 10)
+                    if (coveredPercent <= 10)
                     {
                         ConcorsoApp.audioManager.StopSound();
 
@@ -286,10 +286,10 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
                     ConcorsoApp.audioManager.StopSound();
 
-                    rasProcent = RemovedPointsPercentage(0);
+                    coveredPercent = CoveredPointsPercentage(0);
                     // On lift, a mostly scratched ticket reveals after 1 s and a mostly covered
                     // one after 5 s; any new touch cancels both.
-                    if (rasProcent <= 50)
+                    if (coveredPercent <= 50)
                     {
                         offsetTimer.Start();
                     }
@@ -374,13 +374,12 @@ namespace EvtaNix.Zensarel.Concorso.Droid
         /// <summary>
         /// An out-of-range index counts as 100% covered, which never triggers the reveal.
         /// </summary>
-        private float RemovedPointsPercentage(int idx)
+        private float CoveredPointsPercentage(int idx)
         {
             if (idx < 0 || idx >= this.gaming.HotSpotList.Count)
                 return 100;
 
-            IHotSpot h = this.gaming.HotSpotList[idx];
-            return GamingManager.GetCoveredPercentFromHotSpot(h);
+            return GamingManager.GetCoveredPercentFromHotSpot(this.gaming.HotSpotList[idx]);
         }
         
         #endregion
@@ -406,9 +405,9 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 
             if (typeof(T) == typeof(WSConfermaGrattata))
             {
-                int id = ConcorsoApp.concorsoManager.curScontrino.id;
+                int idScontrino = ConcorsoApp.concorsoManager.curScontrino.id;
                 int idGiocata = ConcorsoApp.concorsoManager.curScontrino.giocate[this.gaming.curIdx].id;
-                ApplicationManagerBase.ConfermaGrattataRequest(id, idGiocata, this);
+                ApplicationManagerBase.ConfermaGrattataRequest(idScontrino, idGiocata, this);
             }
         }
 

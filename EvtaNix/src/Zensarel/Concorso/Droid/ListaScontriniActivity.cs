@@ -151,8 +151,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 			String s2 = item.codControllo.Substring(8, 3);
 			String s3 = item.codControllo.Substring(11, 3);
 
-			String s = "*" + s0 + " " + s1 + "/" + s2 + "/" + s3;
-			holder.lblCod.Text = s;
+			holder.lblCod.Text = "*" + s0 + " " + s1 + "/" + s2 + "/" + s3;
 
 			//data scontrino
 			TDateTime fDataAcquisto;
@@ -340,7 +339,7 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 				// Each response adds another OnSelectItem subscription to the same fragment. A
 				// second list response on the same fragment would make one tap call the handler
 				// twice.
-				scontriniListFragment.ScontriniList = ((IEnumerable<InfoScontrino>)infoScontrini).ToList();
+				scontriniListFragment.ScontriniList = infoScontrini.ToList();
 				scontriniListFragment.OnSelectItem += ScontriniListFragment_OnSelectItem;
 			}
 			catch (Exception ex)
