@@ -420,7 +420,6 @@ namespace EvtaNix.Zensarel.Concorso.Droid
                     {
                         imgBytes = DroidUtils.GetBytesFromBitmap(resizedBmp);
 
-                        var imgProfile = "imgProfile_default.png";
                         var folderPath = System.Environment.GetFolderPath(
                             System.Environment.SpecialFolder.Personal);
                         var folder = new Java.IO.File(folderPath);

@@ -135,10 +135,6 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 							if (!string.IsNullOrEmpty(tempFilePath) && File.Exists(tempFilePath))
 								File.Delete(tempFilePath);
 
-							// The same file name is used every time, so each save overwrites the
-							// previous profile picture.
-							string fileImgName = "imgProfile_default.png";
-
 							string fileStorage = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 							Java.IO.File fileForImages = new Java.IO.File(fileStorage);
 
@@ -147,6 +143,8 @@ namespace EvtaNix.Zensarel.Concorso.Droid
 								fileForImages.Mkdirs();
 							}
 
+							// The same file name is used every time, so each save overwrites the
+							// previous profile picture.
 							String filePath = ApplicationManager.GetImgProfileFullPath();
 
 							using (var os = System.IO.File.Create(filePath))
